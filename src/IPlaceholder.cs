@@ -1,0 +1,9 @@
+using System;
+namespace MonoTouch.Design
+{
+	public interface IPlaceholder
+	{
+		Type ActualType { get; }
+		object ActualObject { get; }
+	}
+}
