@@ -1,0 +1,1 @@
+/* Stand-in native forwarder (filled in by the platform stand-in). */
