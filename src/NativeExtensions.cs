@@ -109,7 +109,8 @@ namespace MonoTouch.Design
 			// other assembly, including a user subclass, returns false.
 			return (type.Assembly.FullName == "monotouch, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065") ||
 				(type.Assembly.FullName == "Xamarin.iOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065") ||
-				(type.Assembly.FullName == "Xamarin.TVOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065");
+				(type.Assembly.FullName == "Xamarin.TVOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=84e04ff9cfb79065") ||
+				(type.Assembly.FullName == "Xamarin.iOS, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null");
 		}
 
 		public static bool IsDeclaredInMonoTouch(this System.Reflection.MemberInfo member)
@@ -235,7 +236,7 @@ namespace MonoTouch.Design
 				dict [newString] = defaultValue;
 		}
 
-		public static UIColor GetSystemColor(string name)
+		public static UIColor GetSystemColor(this string name)
 		{
 			IntPtr sel = Selector.GetHandle(name);
 

@@ -293,7 +293,7 @@ namespace MonoTouch.Design
 		/// Some properties don't follow the pascal convention so need
 		/// to be handled as special cases.
 		/// </summary>
-		public static PropertyInfo XmlPropertyToClrProperty (Type type, string xmlProperty)
+		public static PropertyInfo XmlPropertyToClrProperty (this Type type, string xmlProperty)
 		{
 			string propertyName = null;
 			PropertyInfo cachedProp;
@@ -325,7 +325,7 @@ namespace MonoTouch.Design
 		/// Translate an XML type name into a CLR Type object. If the xml type
 		/// cannot be found output the error and return false.
 		/// </summary>
-		public static bool XmlTypeToClrType (string xmlType, out Type type, bool isWatchKit)
+		public static bool XmlTypeToClrType (this string xmlType, out Type type, bool isWatchKit)
 		{
 			// "nil" succeeds with a null type. An unknown name returns false, and the type is
 			// null.
@@ -345,7 +345,7 @@ namespace MonoTouch.Design
 		/// Convert an xml enum value to its CLR equivalent by trimming
 		/// whitespace and converting from camel cased to pascal cased.
 		/// </summary>
-		public static object XmlToEnum (Type enumType, string value)
+		public static object XmlToEnum (this Type enumType, string value)
 		{
 			var result = XmlEnumMapper.XmlToEnum (enumType, value);
 
@@ -367,7 +367,7 @@ namespace MonoTouch.Design
 			return result;
 		}
 
-		public static T XmlToEnum<T> (string value)
+		public static T XmlToEnum<T> (this string value)
 		{
 			// The unboxing cast requires T to be exactly the enum type of the result, or it throws
 			// InvalidCastException.

@@ -18,7 +18,6 @@ using ObjCRuntime;
 using SceneKit;
 using UIKit;
 using Xamarin.Designer;
-using Xamarin.Designer.Logging;
 
 namespace MonoTouch.Design
 {

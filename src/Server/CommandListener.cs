@@ -61,7 +61,7 @@ namespace MonoTouch.Design.Server
 		static bool UseHttpListener {
 			get {
 				// Since we used to end up with stale binaries in our bundles, let's search up the tree
-				var currentDirectory = Environment.GetFolderPath (Environment.SpecialFolder.ApplicationSupport);
+				var currentDirectory = Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData);
 				while (!String.IsNullOrEmpty (currentDirectory)) {
 					if (File.Exists (Path.Combine (currentDirectory, "xamarin-ios-designer-enable-http")))
 						return true;

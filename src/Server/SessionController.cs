@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using System.IO;
 using Foundation;
 using MonoTouch.Design;
-using MonoTouch.Design.UIKit;
 using ObjCRuntime;
 using TouchUnit.Bindings;
 using UIKit;
@@ -154,7 +153,7 @@ namespace MonoTouch.Design.Server
 		{
 			if (family == DeviceFamily.AppleWatch)
 				return new MonoTouch.Design.WatchKit.WatchKitParser ();
-			return new MonoTouch.Design.UIKit.UIKitParser ();
+			return new UIKitParser ();
 		}
 		
 		public DesignSession Session { get; private set; }

@@ -1,0 +1,9 @@
+using System;
+
+namespace MonoTouch.Design
+{
+	[Serializable]
+	public class ProxiedPageViewController : ProxiedViewController
+	{
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace MonoTouch.Design
+{
+	[Serializable]
+	public class ProxiedTabBarController : ProxiedViewController
+	{
+		public ProxiedView TabBar { get; set; }
+
+		/// <summary>
+		/// Unless set, the tab bar's frame.
+		/// </summary>
+		public override RectangleF BottomBarFrame {
+			get {
+				if (!HasBottomBarFrame && TabBar != null)
+					return TabBar.Frame;
+				return base.BottomBarFrame;
+			}
+			set { base.BottomBarFrame = value; }
+		}
+
+		public override IEnumerable<ModelObject> Children {
+			get { return CombineChildren (base.Children, TabBar); }
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using CoreGraphics;
+
+namespace MonoTouch.Design
+{
+	// Objective-C method implementations (IMPs) by signature, and the managed replacements that
+	// swizzling installs in their place; a replacement is handed the implementation it displaced.
+	public delegate void IMP0 (IntPtr id, IntPtr sel);
+	public delegate CGSize IMP0CGSize (IntPtr id, IntPtr sel);
+	public delegate IntPtr IMP1 (IntPtr id, IntPtr sel, IntPtr arg1);
+	public delegate void IMP3 (IntPtr id, IntPtr sel, IntPtr arg1, IntPtr arg2, IntPtr arg3);
+
+	public delegate void ReplacementMethod0 (IMP0 original, IntPtr id, IntPtr sel);
+	public delegate CGSize ReplacementMethod0CGSize (IMP0CGSize original, IntPtr id, IntPtr sel);
+	public delegate IntPtr ReplacementMethod1 (IMP1 original, IntPtr id, IntPtr sel, IntPtr arg1);
+	public delegate void ReplacementMethod3 (IMP3 original, IntPtr id, IntPtr sel, IntPtr arg1, IntPtr arg2, IntPtr arg3);
+}

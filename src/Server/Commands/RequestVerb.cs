@@ -1,0 +1,8 @@
+namespace MonoTouch.Design.Server.Commands
+{
+	public enum RequestVerb
+	{
+		GET,
+		POST,
+	}
+}
