@@ -71,6 +71,8 @@ namespace MonoTouch.Design.Server.Tests
 		{
 			var end = DateTime.UtcNow.AddSeconds (seconds);
 			while (!Log.Contains (text)) {
+				if (process.HasExited)
+					process.WaitForExit ();
 				if (DateTime.UtcNow > end || process.HasExited)
 					throw new TimeoutException ("The server did not log '" + text + "':\n" + Log);
 				Thread.Sleep (50);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MonoTouch.Design.Server.Commands;
 using Xunit;
@@ -27,12 +28,39 @@ namespace MonoTouch.Design.Server.Tests
 		}
 
 		[Fact]
-		public void AnswersAnUnknownPathWith404 ()
+		public void AnswersUnknownPathsWith404AndFailingHandlersWith500 ()
 		{
 			using (var server = new ServerProcess ()) {
 				var response = server.Send (new CommandRequest { Verb = RequestVerb.GET, Path = "/1/nothing" });
 				Assert.Equal (404, response.Status);
 				Assert.Equal ("Couldn't GET /1/nothing", response.Exception.Message);
+
+				var id = server.CreateSession ();
+				response = server.Send (new CommandRequest<string> { Verb = RequestVerb.POST, Path = "/1/session/" + id + "/xml", Payload = "<unknown/>" });
+				Assert.Equal (500, response.Status);
+				Assert.Contains ("NotSupportedException", response.Exception.ToString ());
+			}
+		}
+
+		[Fact]
+		public void LogsTheErrorWithoutAPortAndAppliesViewAs ()
+		{
+			var none = new Dictionary<string, string> { ["UNIX_PORT"] = null, ["HTTP_PORT"] = null };
+			var error = Assert.Throws<TimeoutException> (() => new ServerProcess (environment: none).Dispose ());
+			Assert.Contains ("You must specify either the `UNIX_PORT` or `HTTP_PORT` environment variable", error.Message);
+
+			const string xib = "<document type=\"com.apple.InterfaceBuilder3.CocoaTouch.XIB\" version=\"3.0\" targetRuntime=\"iOS.CocoaTouch\"><objects>" +
+				"<view contentMode=\"scaleToFill\" id=\"top\"><rect key=\"frame\" x=\"0.0\" y=\"0.0\" width=\"375\" height=\"667\"/><subviews>" +
+				"<view contentMode=\"scaleToFill\" id=\"sub\"><rect key=\"frame\" x=\"0.0\" y=\"30\" width=\"100\" height=\"50\"/>" +
+				"<inset key=\"insetFor6xAndEarlier\" minX=\"0.0\" minY=\"20\" maxX=\"0.0\" maxY=\"0.0\"/></view></subviews></view></objects></document>";
+			foreach (var legacy in new [] { false, true }) {
+				using (var server = new ServerProcess (environment: new Dictionary<string, string> { ["VIEW_AS"] = legacy ? "device32" : "" })) {
+					var id = server.CreateSession ();
+					var xml = "<render xamarin-freeze-misplacements=\"False\"><full>" + xib + "</full></render>";
+					var doc = (Xib)server.Send<object []> (RequestVerb.POST, "/1/session/" + id + "/xml", xml).Payload [0];
+					var view = ((ProxiedView)doc.Objects.Single ()).Subviews.Single ();
+					Assert.Equal (legacy ? 50 : 30, view.Frame.Y);
+				}
 			}
 		}
 	}
