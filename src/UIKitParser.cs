@@ -1320,6 +1320,8 @@ namespace MonoTouch.Design
 				uiView = ((UITabBarItem)view.ProxiedObject).GetView();
 			else if (view.ProxiedObject is UINavigationItem && view.Parent is ProxiedNavigationBar)
 				uiView = (UIView)((ProxiedNavigationBar)view.Parent).ProxiedObject;
+			else if (view.ProxiedObject is UINavigationItem && view.Parent is ProxiedViewController)
+				uiView = ((UIViewController)((ProxiedViewController)view.Parent).ProxiedObject).NavigationController?.NavigationBar;
 			else if (view.ProxiedObject is UIBarButtonItem)
 				uiView = ((UIBarButtonItem)view.ProxiedObject).GetView();
 			else if (view.ProxiedObject is UIView)

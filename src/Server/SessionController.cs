@@ -252,7 +252,7 @@ namespace MonoTouch.Design.Server
 
 			ParseContext ctx;
 			if (RootContext == null) {
-				RootContext = ctx = CreateParseContext (xml);
+				RootContext = ctx = CreateParseContext (xml, viewsToHide);
 			} else {
 				ctx = new ParseContext (RootContext, xml, null, viewsToHide) { IsRoot = true };
 			}
@@ -359,9 +359,9 @@ namespace MonoTouch.Design.Server
 			}
 		}
 		
-		ParseContext CreateParseContext (XElement document)
+		ParseContext CreateParseContext (XElement document, string[] viewsToHide = null)
 		{
-			var context = ParseContext.CreateRenderingContext (document, GetServerParser);
+			var context = ParseContext.CreateRenderingContext (document, GetServerParser, viewsToHide);
 			context.Controller = this;
 			context.CustomClassManager = CustomClassManager;
 			context.Window = ReusableWindow;

@@ -16,6 +16,7 @@ namespace MonoTouch.Design
 		ServerParser parser;
 		IosDocument storyboard;
 		object controller, customClassManager, window;
+		ICollection<string> viewsToHide;
 		DeviceFamily? targetRuntime;
 
 		public ParseContext (ParseContext parent, XObject xobject) : this (parent, xobject, null, null)
@@ -25,7 +26,7 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// A context for xobject under parent (null for a document's root). model is the initial
 		/// ModelObject, the parent's when null; viewsToHide are the ids of the views to draw
-		/// transparent, the parent's when null.
+		/// transparent, when null the parent's (none for a root: a load hides only what it is asked to).
 		/// </summary>
 		public ParseContext (ParseContext parent, XObject xobject, ModelObject model, string[] viewsToHide)
 		{
@@ -33,17 +34,19 @@ namespace MonoTouch.Design
 			XObject = xobject;
 			ModelObject = model ?? parent?.ModelObject;
 			Cache = parent?.Cache ?? new Dictionary<string, object> ();
-			ViewsToHide = viewsToHide != null ? new HashSet<string> (viewsToHide) : parent?.ViewsToHide ?? new HashSet<string> ();
+			if (viewsToHide != null)
+				this.viewsToHide = new HashSet<string> (viewsToHide);
 		}
 
 		/// <summary>
 		/// The root context of a rendering session for a document: IsRoot, the target runtime of
 		/// its targetRuntime attribute, the parser the factory gives for it and, as Storyboard and
-		/// ModelObject, the document's model (without native objects) until a parse replaces it.
+		/// ModelObject, the document's model (without native objects) until a parse replaces it;
+		/// viewsToHide as in the constructor.
 		/// </summary>
-		public static ParseContext CreateRenderingContext (XElement document, Func<DeviceFamily, ServerParser> parserFactory)
+		public static ParseContext CreateRenderingContext (XElement document, Func<DeviceFamily, ServerParser> parserFactory, string[] viewsToHide = null)
 		{
-			var context = new ParseContext (null, document) { IsRoot = true };
+			var context = new ParseContext (null, document, null, viewsToHide) { IsRoot = true };
 			context.Parser = parserFactory (context.TargetRuntime);
 			context.ModelObject = new MonoTouch.Design.Parser ().Parse (document, context.TargetRuntime);
 			context.Storyboard = context.ModelObject as IosDocument;
@@ -165,6 +168,8 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// Ids of the views drawn transparent (never null).
 		/// </summary>
-		public ICollection<string> ViewsToHide { get; private set; }
+		public ICollection<string> ViewsToHide {
+			get { return viewsToHide ?? (IsRoot || Parent == null ? new HashSet<string> () : Parent.ViewsToHide); }
+		}
 	}
 }
