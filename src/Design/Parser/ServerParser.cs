@@ -255,7 +255,7 @@ namespace MonoTouch.Design
 		void ParseMembers (ParseContext context, object target)
 		{
 			var element = context.AsXElement;
-			var nodes = element.Attributes ().Where (a => !a.IsNamespaceDeclaration).Cast<XObject> ().Concat (element.Elements ()).ToArray ();
+			var nodes = element.Attributes ().Where (a => !a.IsNamespaceDeclaration).Cast<XObject> ().Concat (element.Elements ().OrderBy (e => e.Name.LocalName != "resources")).ToArray ();
 			foreach (var node in nodes) {
 				var member = new ParseContext (context, node);
 				try {

@@ -193,6 +193,21 @@ namespace CoreGraphics
 			}
 		}
 
+		// Paints the image stretched over the rectangle, upright, sampling the nearest pixel (what -[UIImage drawInRect:] asks).
+		internal void DrawImage (CGRect rect, CGImage image)
+		{
+			ToDevice (rect, out int left, out int top, out int right, out int bottom);
+			var rgba = new double [4];
+			for (int y = top; y < bottom; y++) {
+				for (int x = left; x < right && image.Width > 0 && image.Height > 0; x++) {
+					int i = ((int) ((long) (y - top) * image.Height / (bottom - top)) * image.Width + (int) ((long) (x - left) * image.Width / (right - left))) * 4;
+					for (int c = 0; c < 4; c++)
+						rgba [c] = image.Pixels [i + c] / 255.0;
+					Span (y, x, x + 1, rgba);
+				}
+			}
+		}
+
 		(double X, double Y) Transform (nfloat x, nfloat y) => (state.ScaleX * (double) x + state.TranslateX, state.ScaleY * (double) y + state.TranslateY);
 
 		// Pixels whose centres fall inside the rectangle.

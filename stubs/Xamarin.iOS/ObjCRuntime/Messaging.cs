@@ -1,5 +1,6 @@
 // Stand-in for the Objective-C messaging the bindings do (the iOS platform cannot run here): sends through the method tables.
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using CoreGraphics;
 using Foundation;
@@ -48,8 +49,17 @@ namespace ObjCRuntime
 				cls.AddMethod ("initWithContentsOfFile:", false, (IntPtr) (delegate* unmanaged<IntPtr, IntPtr, IntPtr, IntPtr>) &InitWithContentsOfFile, Class.ImpKind.IntPtr);
 			} else if (type == typeof (UIImageView)) {
 				cls.AddMethod ("image", false, (IntPtr) (delegate* unmanaged<IntPtr, IntPtr, IntPtr>) &Image, Class.ImpKind.IntPtr);
+			} else if (type.Assembly != typeof (NSObject).Assembly && type.GetConstructor (Type.EmptyTypes)?.GetCustomAttribute<ExportAttribute> ()?.Selector == "init") {
+				// A user class's [Export ("init")] constructor overrides init, as the registrar makes it do.
+				cls.AddMethod ("init", false, ExportedInit, Class.ImpKind.IntPtr);
 			}
 		}
+
+		// The IMP of a user class's init override: Runtime.Send runs the constructor itself; a native caller gets nil.
+		internal static readonly IntPtr ExportedInit = (IntPtr) (delegate* unmanaged<IntPtr, IntPtr, IntPtr>) &Nil;
+
+		[UnmanagedCallersOnly]
+		static IntPtr Nil (IntPtr self, IntPtr sel) => IntPtr.Zero;
 
 		static T Self<T> (IntPtr self) where T : NSObject => (T) Runtime.GetNSObject (self);
 

@@ -155,6 +155,8 @@ namespace ObjCRuntime
 				return RespondsTo (cls, false, Arg (0));
 			}
 			var method = cls.LookupMethod (selector, classSide);
+			if (method?.Imp == Messaging.ExportedInit)
+				method = null;
 			var export = method == null ? cls.LookupExport (name, classSide) : null;
 			if (method == null && export == null && name != "init")
 				return null;

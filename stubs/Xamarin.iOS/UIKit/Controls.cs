@@ -277,6 +277,9 @@ namespace UIKit
 			return image;
 		}
 
+		// Shows the image that the "image" method answers, stretched over the bounds.
+		public override void Draw (CGRect rect) => Runtime.GetNSObject<UIImage> (Messaging.SendIntPtr (this, "image"))?.Draw (Bounds);
+
 		public UIImage HighlightedImage { get; set; }
 
 		public virtual UIImage[] AnimationImages {

@@ -118,6 +118,13 @@ namespace UIKit
 			return new UIImage (new CGImage (w, h, pixels));
 		}
 
+		// Draws the image stretched over rect in the current context.
+		public void Draw (CGRect rect)
+		{
+			if (image != null)
+				UIGraphics.GetCurrentContext ()?.DrawImage (rect, image);
+		}
+
 		public NSData AsPNG () => image == null ? null : NSData.FromArray (Png.Encode (image.Width, image.Height, image.Pixels));
 	}
 }
