@@ -28,7 +28,7 @@ namespace MonoTouch.Design.Server
 				!(controller is UINavigationController || controller is UITabBarController || controller is UISplitViewController)) {
 				var hasToolbarItems = controllerModel.ToolbarItems != null && controllerModel.ToolbarItems.Count > 0;
 				if (metrics.TopBar != null || hasToolbarItems)
-					navigationController = new UINavigationController { ToolbarHidden = !hasToolbarItems };
+					navigationController = new UINavigationController { NavigationBarHidden = metrics.TopBar == null, ToolbarHidden = !hasToolbarItems };
 				// A controller with a tab bar item under a simulated bottom bar is a tab's content.
 				if (metrics.BottomBar != null && controllerModel.TabBarItem != null)
 					tabBarController = new UITabBarController ();

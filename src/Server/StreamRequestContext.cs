@@ -30,8 +30,12 @@ namespace MonoTouch.Design.Server
 
 		public override void SendResponse (CommandResponse response)
 		{
+			// Serialized whole before anything is written: a response that fails half way must
+			// not leave part of itself in the stream, ahead of the 500 that Run then sends.
+			var buffer = new MemoryStream ();
+			SerializeResponse (buffer, response);
 			responded = true;
-			SerializeResponse (output, response);
+			buffer.WriteTo (output);
 			output.Flush ();
 		}
 

@@ -45,10 +45,9 @@ namespace MonoTouch.Design.Server
 			try {
 				using (client)
 				using (var stream = new NetworkStream (client)) {
-					var output = new BufferedStream (stream);
 					// Peeking zero bytes means the peer closed the connection between two requests.
 					while (client.Receive (new byte [1], SocketFlags.Peek) > 0) {
-						var ctx = new StreamRequestContext (stream, output);
+						var ctx = new StreamRequestContext (stream, stream);
 						ctx.Run (HandleRequestOnMainThread);
 						// After an unreadable request the stream is out of step: drop the connection.
 						if (ctx.BadRequest != null)

@@ -10,8 +10,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class Constraint : ProxiedUiKitObject
 	{
-		ProxiedView parentView;
-
 		public Constraint ()
 		{
 			Multiplier = 1;
@@ -42,12 +40,10 @@ namespace MonoTouch.Design
 		public float Priority { get; set; }
 
 		/// <summary>
-		/// The view whose &lt;constraints&gt; element holds this constraint: the one set, else the
-		/// parent when it is a view.
+		/// The view whose &lt;constraints&gt; element holds this constraint: the parent when it is a view.
 		/// </summary>
 		public ProxiedView ParentView {
-			get { return parentView ?? Parent as ProxiedView; }
-			set { parentView = value; }
+			get { return Parent as ProxiedView; }
 		}
 
 		/// <summary>

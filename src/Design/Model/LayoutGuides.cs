@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace MonoTouch.Design
 {
@@ -8,40 +6,8 @@ namespace MonoTouch.Design
 	/// The &lt;layoutGuides&gt; of a view controller (its parent).
 	/// </summary>
 	[Serializable]
-	public class LayoutGuides : ModelObject, IEnumerable<LayoutGuide>
+	public class LayoutGuides : ModelObjectList<LayoutGuide>
 	{
-		public LayoutGuides ()
-		{
-			Items = new List<LayoutGuide> ();
-		}
-
-		public List<LayoutGuide> Items { get; set; }
-
-		public int Count {
-			get { return Items.Count; }
-		}
-
-		public void Add (LayoutGuide guide)
-		{
-			if (guide == null)
-				return;
-			guide.Parent = this;
-			Items.Add (guide);
-		}
-
-		public IEnumerator<LayoutGuide> GetEnumerator ()
-		{
-			return Items.GetEnumerator ();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator ()
-		{
-			return GetEnumerator ();
-		}
-
-		public override IEnumerable<ModelObject> Children {
-			get { return Items; }
-		}
 	}
 
 	/// <summary>

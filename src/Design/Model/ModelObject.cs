@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Xamarin.Designer;
@@ -149,38 +148,6 @@ namespace MonoTouch.Design
 						yield return model;
 				}
 			}
-		}
-
-		/// <summary>
-		/// The value of an attribute of <see cref="Element"/>, or null.
-		/// </summary>
-		protected string GetElementAttribute (string name)
-		{
-			var attribute = Element == null ? null : Element.Attribute (name);
-			return attribute == null ? null : attribute.Value;
-		}
-
-		/// <summary>
-		/// A YES/NO attribute of <see cref="Element"/>; defaultValue when it is absent.
-		/// </summary>
-		protected bool GetElementBool (string name, bool defaultValue)
-		{
-			var value = GetElementAttribute (name);
-			if (value == null)
-				return defaultValue;
-			return string.Equals (value, "YES", StringComparison.OrdinalIgnoreCase) || string.Equals (value, "true", StringComparison.OrdinalIgnoreCase);
-		}
-
-		/// <summary>
-		/// A numeric attribute of <see cref="Element"/>; defaultValue when it is absent or not a number.
-		/// </summary>
-		protected float GetElementFloat (string name, float defaultValue)
-		{
-			float value;
-			var text = GetElementAttribute (name);
-			if (text != null && float.TryParse (text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-				return value;
-			return defaultValue;
 		}
 	}
 }

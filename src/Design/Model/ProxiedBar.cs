@@ -8,18 +8,14 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedBar : ProxiedView
 	{
-		bool? isOwnedByController;
-
 		/// <summary>
 		/// True for the bar of a navigation or tab bar controller, which the controller sizes and
-		/// places itself: the value set, else whether the element is a controller's keyed bar
-		/// (key "navigationBar", "toolbar" or "tabBar") or the parent is a controller.
+		/// places itself: whether the element is a controller's keyed bar (key "navigationBar",
+		/// "toolbar" or "tabBar") or the parent is a controller.
 		/// </summary>
 		public bool IsOwnedByController {
 			get {
-				if (isOwnedByController.HasValue)
-					return isOwnedByController.Value;
-				switch (GetElementAttribute ("key")) {
+				switch (Element.AttributeOrDefault ("key")) {
 				case "navigationBar":
 				case "toolbar":
 				case "tabBar":
@@ -27,7 +23,6 @@ namespace MonoTouch.Design
 				}
 				return Parent is ProxiedViewController;
 			}
-			set { isOwnedByController = value; }
 		}
 
 		public override bool CanConstrain {

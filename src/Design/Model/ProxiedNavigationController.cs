@@ -7,8 +7,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedNavigationController : ProxiedViewController
 	{
-		bool? toolbarHidden;
-
 		public ProxiedNavigationBar NavigationBar { get; set; }
 
 		public ProxiedToolbar Toolbar { get; set; }
@@ -16,35 +14,32 @@ namespace MonoTouch.Design
 		public bool NavigationBarHidden { get; set; }
 
 		/// <summary>
-		/// The value set, else the element's toolbarHidden, else true (UIKit's default).
+		/// The element's toolbarHidden, else true (UIKit's default).
 		/// </summary>
 		public bool ToolbarHidden {
-			get { return toolbarHidden ?? GetElementBool ("toolbarHidden", true); }
-			set { toolbarHidden = value; }
+			get { return Element.AttributeOrDefault ("toolbarHidden", true); }
 		}
 
 		/// <summary>
-		/// Unless set, the navigation bar's frame when the bar is shown.
+		/// The navigation bar's frame when the bar is shown.
 		/// </summary>
 		public override RectangleF TopBarFrame {
 			get {
-				if (!HasTopBarFrame && NavigationBar != null && !NavigationBarHidden)
+				if (NavigationBar != null && !NavigationBarHidden)
 					return NavigationBar.Frame;
 				return base.TopBarFrame;
 			}
-			set { base.TopBarFrame = value; }
 		}
 
 		/// <summary>
-		/// Unless set, the toolbar's frame when the toolbar is shown.
+		/// The toolbar's frame when the toolbar is shown.
 		/// </summary>
 		public override RectangleF BottomBarFrame {
 			get {
-				if (!HasBottomBarFrame && Toolbar != null && !ToolbarHidden)
+				if (Toolbar != null && !ToolbarHidden)
 					return Toolbar.Frame;
 				return base.BottomBarFrame;
 			}
-			set { base.BottomBarFrame = value; }
 		}
 
 		public override IEnumerable<ModelObject> Children {

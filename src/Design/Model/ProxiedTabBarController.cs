@@ -10,15 +10,14 @@ namespace MonoTouch.Design
 		public ProxiedView TabBar { get; set; }
 
 		/// <summary>
-		/// Unless set, the tab bar's frame.
+		/// The tab bar's frame.
 		/// </summary>
 		public override RectangleF BottomBarFrame {
 			get {
-				if (!HasBottomBarFrame && TabBar != null)
+				if (TabBar != null)
 					return TabBar.Frame;
 				return base.BottomBarFrame;
 			}
-			set { base.BottomBarFrame = value; }
 		}
 
 		public override IEnumerable<ModelObject> Children {

@@ -9,15 +9,12 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedTableView : ProxiedView
 	{
-		bool? isPrototype;
-
 		/// <summary>
-		/// True unless the table has static content: the value set, else whether the element's
-		/// dataMode is anything but "static".
+		/// True unless the table has static content: whether the element's dataMode is anything
+		/// but "static".
 		/// </summary>
 		public bool IsPrototype {
-			get { return isPrototype ?? GetElementAttribute ("dataMode") != "static"; }
-			set { isPrototype = value; }
+			get { return Element.AttributeOrDefault ("dataMode") != "static"; }
 		}
 
 		public ProxiedView TableHeaderView { get; set; }

@@ -8,15 +8,11 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedTableViewCell : ProxiedView
 	{
-		float? rowHeight;
-
 		/// <summary>
-		/// The row height of the document: the value set, else the element's rowHeight, else -1
-		/// (the table's default).
+		/// The row height of the document: the element's rowHeight, else -1 (the table's default).
 		/// </summary>
 		public float RowHeight {
-			get { return rowHeight ?? GetElementFloat ("rowHeight", -1); }
-			set { rowHeight = value; }
+			get { return Element.AttributeOrDefault ("rowHeight", -1f); }
 		}
 
 		public override bool CanConstrain {

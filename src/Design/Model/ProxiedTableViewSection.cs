@@ -4,15 +4,11 @@ namespace MonoTouch.Design
 {
 	/// <summary>
 	/// A section of a static table view; its subviews are its cells. The type is also what the
-	/// type system creates for a &lt;tableViewSection&gt; element, hence the public constructor.
+	/// type system creates for a &lt;tableViewSection&gt; element.
 	/// </summary>
 	[Serializable]
 	public class ProxiedTableViewSection : ProxiedView
 	{
-		public ProxiedTableViewSection ()
-		{
-		}
-
 		public string HeaderTitle { get; set; }
 
 		public string FooterTitle { get; set; }

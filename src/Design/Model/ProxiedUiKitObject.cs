@@ -13,8 +13,6 @@ namespace MonoTouch.Design
 	{
 		[NonSerialized]
 		IosDocument storyboard;
-		DeviceFamily? targetRuntime;
-		string displayClassName;
 
 		public ProxiedUiKitObject ()
 		{
@@ -35,20 +33,17 @@ namespace MonoTouch.Design
 		public string CustomClass { get; set; }
 
 		/// <summary>
-		/// The class name shown on placeholders: the one set, else the custom class, else the class
-		/// of the native object, else the element's name.
+		/// The class name shown on placeholders: the custom class, else the class of the native
+		/// object, else the element's name.
 		/// </summary>
 		public string DisplayClassName {
 			get {
-				if (!string.IsNullOrEmpty (displayClassName))
-					return displayClassName;
 				if (!string.IsNullOrEmpty (CustomClass))
 					return CustomClass;
 				if (ProxiedObject != null)
 					return ProxiedObject.GetType ().Name;
 				return Element != null ? Element.Name.LocalName : GetType ().Name;
 			}
-			set { displayClassName = value; }
 		}
 
 		/// <summary>
@@ -61,16 +56,10 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// The document's target runtime; for an object without a document the one set, else iPhone.
+		/// The document's target runtime; iPhone for an object without a document.
 		/// </summary>
 		public DeviceFamily TargetRuntime {
-			get {
-				var document = Storyboard;
-				if (document != null)
-					return document.TargetRuntime;
-				return targetRuntime ?? DeviceFamily.iPhone;
-			}
-			set { targetRuntime = value; }
+			get { return Storyboard?.TargetRuntime ?? DeviceFamily.iPhone; }
 		}
 
 		public bool IsWatchKitStoryboard {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using UIKit;
@@ -18,7 +17,6 @@ namespace MonoTouch.Design
 		static readonly ProxiedView[] NoSubviews = new ProxiedView [0];
 
 		ProxiedView[] subviews = NoSubviews;
-		bool? translatesAutoresizingMaskIntoConstraints;
 		float placeholderIntrinsicWidth = float.NaN;
 		float placeholderIntrinsicHeight = float.NaN;
 
@@ -87,12 +85,11 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// The translatesAutoresizingMaskIntoConstraints of the document: the value set, else the
-		/// element's attribute, else true (UIKit's default).
+		/// The translatesAutoresizingMaskIntoConstraints of the document: the element's attribute,
+		/// else true (UIKit's default).
 		/// </summary>
 		public bool TranslatesAutoresizingMaskIntoConstraints {
-			get { return translatesAutoresizingMaskIntoConstraints ?? GetElementBool ("translatesAutoresizingMaskIntoConstraints", true); }
-			set { translatesAutoresizingMaskIntoConstraints = value; }
+			get { return Element.AttributeOrDefault ("translatesAutoresizingMaskIntoConstraints", true); }
 		}
 
 		/// <summary>
@@ -179,12 +176,10 @@ namespace MonoTouch.Design
 				target = GetVariation (sizeClass) ?? Element;
 
 			// The frame the document gives now: the variation's, else the element's, else the model's.
-			var rect = FindFrameRect (target);
-			var documentRect = rect ?? FindFrameRect (Element);
-			var current = documentRect == null ? Frame : ReadRect (documentRect, Frame);
+			var rect = target.ElementByKey ("frame");
+			var current = (rect != null ? target : Element).GetRect ("frame") ?? Frame;
 
-			var native = view.Frame;
-			var frame = new RectangleF ((float) native.X, (float) native.Y, (float) native.Width, (float) native.Height);
+			var frame = view.Frame.ToRectangleF ();
 			if (!(Parent is ProxiedView))
 				frame.Location = current.Location;
 
@@ -226,29 +221,6 @@ namespace MonoTouch.Design
 			return bar == null || !bar.IsOwnedByController;
 		}
 
-		static XElement FindFrameRect (XElement element)
-		{
-			return element.Elements ("rect").FirstOrDefault (e => (string) e.Attribute ("key") == "frame");
-		}
-
-		static RectangleF ReadRect (XElement rect, RectangleF fallback)
-		{
-			return new RectangleF (
-				ReadCoordinate (rect, "x", fallback.X),
-				ReadCoordinate (rect, "y", fallback.Y),
-				ReadCoordinate (rect, "width", fallback.Width),
-				ReadCoordinate (rect, "height", fallback.Height));
-		}
-
-		static float ReadCoordinate (XElement rect, string name, float fallback)
-		{
-			float value;
-			var text = (string) rect.Attribute (name);
-			if (text != null && float.TryParse (text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-				return value;
-			return fallback;
-		}
-
 		static bool SameFrame (RectangleF a, RectangleF b)
 		{
 			const float tolerance = 0.001f;
@@ -261,9 +233,7 @@ namespace MonoTouch.Design
 		/// </summary>
 		static string FormatCoordinate (float value)
 		{
-			if (value == 0)
-				return "0.0";
-			return value.ToString (CultureInfo.InvariantCulture);
+			return value == 0 ? "0.0" : value.ToDesignerString ();
 		}
 	}
 }

@@ -10,9 +10,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class ProxiedViewController : ProxiedUiKitObject
 	{
-		RectangleF? topBarFrame;
-		RectangleF? bottomBarFrame;
-
 		/// <summary>
 		/// The controller's root view (key "view"), if the document gives one.
 		/// </summary>
@@ -41,35 +38,18 @@ namespace MonoTouch.Design
 		public RectangleF StatusBarFrame { get; set; }
 
 		/// <summary>
-		/// The frame of the bar at the top of the controller: the value set, else the frame of its
-		/// navigation item when it has been measured, else empty.
+		/// The frame of the bar at the top of the controller: the frame of its navigation item when
+		/// it has been measured, else empty.
 		/// </summary>
 		public virtual RectangleF TopBarFrame {
-			get {
-				if (topBarFrame.HasValue)
-					return topBarFrame.Value;
-				return NavigationItem != null ? NavigationItem.Frame : RectangleF.Empty;
-			}
-			set { topBarFrame = value; }
+			get { return NavigationItem != null ? NavigationItem.Frame : RectangleF.Empty; }
 		}
 
 		/// <summary>
-		/// The frame of the bar at the bottom of the controller: the value set, else empty.
+		/// The frame of the bar at the bottom of the controller: empty unless a subclass has a bar there.
 		/// </summary>
 		public virtual RectangleF BottomBarFrame {
-			get { return bottomBarFrame ?? RectangleF.Empty; }
-			set { bottomBarFrame = value; }
-		}
-
-		/// <summary>
-		/// Whether a value was set for TopBarFrame / BottomBarFrame.
-		/// </summary>
-		protected bool HasTopBarFrame {
-			get { return topBarFrame.HasValue; }
-		}
-
-		protected bool HasBottomBarFrame {
-			get { return bottomBarFrame.HasValue; }
+			get { return RectangleF.Empty; }
 		}
 
 		public override IEnumerable<ModelObject> Children {

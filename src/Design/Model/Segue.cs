@@ -8,8 +8,6 @@ namespace MonoTouch.Design
 	[Serializable]
 	public class Segue : ModelObject
 	{
-		string richKind;
-
 		/// <summary>
 		/// The id of the destination view controller.
 		/// </summary>
@@ -30,12 +28,10 @@ namespace MonoTouch.Design
 		/// <summary>
 		/// The kind with relationships told apart: "root" (navigation root), "tab" (tab of a tab bar
 		/// controller), "master" and "detail" (split view), another relationship's own name, or
-		/// else the kind. It can also be set.
+		/// else the kind.
 		/// </summary>
 		public string RichKind {
 			get {
-				if (richKind != null)
-					return richKind;
 				if (Kind != "relationship")
 					return Kind;
 				switch (Relationship) {
@@ -51,7 +47,6 @@ namespace MonoTouch.Design
 					return Relationship ?? Kind;
 				}
 			}
-			set { richKind = value; }
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.Xml.Linq;
 
 namespace MonoTouch.Design
@@ -19,25 +18,6 @@ namespace MonoTouch.Design
 		internal virtual void Load (XElement element)
 		{
 		}
-
-		internal static string GetAttribute (XElement element, string name)
-		{
-			var attribute = element.Attribute (name);
-			return attribute == null ? null : attribute.Value;
-		}
-
-		internal static bool IsYes (string value)
-		{
-			return string.Equals (value, "YES", StringComparison.OrdinalIgnoreCase) || string.Equals (value, "true", StringComparison.OrdinalIgnoreCase);
-		}
-
-		internal static float ParseFloat (string value)
-		{
-			float result;
-			if (value != null && float.TryParse (value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
-				return result;
-			return 0;
-		}
 	}
 
 	/// <summary>
@@ -50,7 +30,7 @@ namespace MonoTouch.Design
 
 		internal override void Load (XElement element)
 		{
-			StatusBarStyle = GetAttribute (element, "statusBarStyle");
+			StatusBarStyle = element.AttributeOrDefault ("statusBarStyle");
 		}
 	}
 
@@ -92,11 +72,10 @@ namespace MonoTouch.Design
 
 		internal override void Load (XElement element)
 		{
-			var value = GetAttribute (element, "translucent");
-			if (value != null)
-				Translucent = IsYes (value);
-			Prompted = IsYes (GetAttribute (element, "prompted"));
-			BarStyle = GetAttribute (element, "barStyle");
+			if (element.Attribute ("translucent") != null)
+				Translucent = element.AttributeOrDefault ("translucent", false);
+			Prompted = element.AttributeOrDefault ("prompted", false);
+			BarStyle = element.AttributeOrDefault ("barStyle");
 		}
 	}
 
@@ -132,7 +111,7 @@ namespace MonoTouch.Design
 
 		internal override void Load (XElement element)
 		{
-			Orientation = GetAttribute (element, "orientation");
+			Orientation = element.AttributeOrDefault ("orientation");
 		}
 	}
 
@@ -157,7 +136,7 @@ namespace MonoTouch.Design
 
 		internal override void Load (XElement element)
 		{
-			Type = GetAttribute (element, "type");
+			Type = element.AttributeOrDefault ("type");
 		}
 	}
 
@@ -171,10 +150,8 @@ namespace MonoTouch.Design
 
 		internal override void Load (XElement element)
 		{
-			var width = GetAttribute (element, "width");
-			var height = GetAttribute (element, "height");
-			if (width != null && height != null)
-				Size = new SizeF (ParseFloat (width), ParseFloat (height));
+			if (element.Attribute ("width") != null && element.Attribute ("height") != null)
+				Size = new SizeF (element.AttributeOrDefault ("width", 0f), element.AttributeOrDefault ("height", 0f));
 		}
 	}
 

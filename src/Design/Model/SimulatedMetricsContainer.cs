@@ -73,7 +73,6 @@ namespace MonoTouch.Design
 		/// </summary>
 		public bool TopBarSet {
 			get { return topBarSet; }
-			set { topBarSet = value; }
 		}
 
 		/// <summary>
@@ -146,7 +145,7 @@ namespace MonoTouch.Design
 		{
 			if (element == null)
 				return false;
-			var key = SimulatedMetrics.GetAttribute (element, "key");
+			var key = element.AttributeOrDefault ("key");
 			if (key == null)
 				return false;
 
@@ -156,7 +155,7 @@ namespace MonoTouch.Design
 			if (name == "size") {
 				if (key != "freeformSize")
 					return false;
-				var size = new SizeF (SimulatedMetrics.ParseFloat (SimulatedMetrics.GetAttribute (element, "width")), SimulatedMetrics.ParseFloat (SimulatedMetrics.GetAttribute (element, "height")));
+				var size = new SizeF (element.AttributeOrDefault ("width", 0f), element.AttributeOrDefault ("height", 0f));
 				return SetMetrics (key, size);
 			}
 

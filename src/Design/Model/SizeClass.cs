@@ -94,14 +94,6 @@ namespace MonoTouch.Design
 			return true;
 		}
 
-		public static SizeClass Parse (string key)
-		{
-			SizeClass sizeClass;
-			if (!TryParse (key, out sizeClass))
-				throw new FormatException (string.Format ("'{0}' is not a size class", key));
-			return sizeClass;
-		}
-
 		public bool Equals (SizeClass other)
 		{
 			return !ReferenceEquals (other, null) && Width == other.Width && Height == other.Height;

@@ -245,7 +245,8 @@ namespace MonoTouch.Design
 		}
 
 		/// <summary>
-		/// Reads the element's attributes, then its children, in document order.
+		/// Reads the element's attributes, then its children, in document order but for the
+		/// &lt;resources&gt; element, which is read first.
 		/// </summary>
 		protected virtual void ParseElementsAndAttributes (ParseContext context, object result)
 		{

@@ -3,14 +3,10 @@ using UIKit;
 namespace MonoTouch.Design
 {
 	/// <summary>
-	/// The stack view the designer creates for a `stackView` element (UIStackView itself is not
-	/// instantiated: the designer's own subclass is never mistaken for a user's custom class).
+	/// The stack view the designer creates in place of a UIStackView.
 	/// </summary>
 	public class DesignerStackView : UIStackView
 	{
-		public DesignerStackView ()
-		{
-		}
 	}
 
 	/// <summary>

@@ -10,8 +10,6 @@ namespace MonoTouch.Design
 	/// </summary>
 	public class XcodeStyleXmlWriter : XmlTextWriter
 	{
-		int depth;
-
 		public XcodeStyleXmlWriter (TextWriter writer) : base (writer)
 		{
 			Formatting = Formatting.Indented;
@@ -29,29 +27,10 @@ namespace MonoTouch.Design
 			WriteProcessingInstruction ("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"" + (standalone ? "yes" : "no") + "\"");
 		}
 
-		public override void WriteStartElement (string prefix, string localName, string ns)
-		{
-			depth++;
-			base.WriteStartElement (prefix, localName, ns);
-		}
-
-		public override void WriteEndElement ()
-		{
-			depth--;
-			base.WriteEndElement ();
-		}
-
-		public override void WriteFullEndElement ()
-		{
-			depth--;
-			base.WriteFullEndElement ();
-		}
-
-		// The base class never saw a document start, so it is not asked to end one.
+		// The base class never saw a document start, so it is not asked to end one (its writers,
+		// such as XDocument.Save, close every element they open).
 		public override void WriteEndDocument ()
 		{
-			while (depth > 0)
-				WriteEndElement ();
 		}
 	}
 }
