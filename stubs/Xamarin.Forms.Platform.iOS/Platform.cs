@@ -7,7 +7,6 @@ namespace Xamarin.Forms.Platform.iOS
 {
 	public interface IVisualElementRenderer
 	{
-		VisualElement Element { get; }
 		UIView NativeView { get; }
 	}
 

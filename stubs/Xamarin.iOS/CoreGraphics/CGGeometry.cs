@@ -80,15 +80,9 @@ namespace CoreGraphics
 		{
 		}
 
-		public CGPoint Location {
-			get { return new CGPoint (X, Y); }
-			set { X = value.X; Y = value.Y; }
-		}
+		public CGPoint Location => new CGPoint (X, Y);
 
-		public CGSize Size {
-			get { return new CGSize (Width, Height); }
-			set { Width = value.Width; Height = value.Height; }
-		}
+		public CGSize Size => new CGSize (Width, Height);
 
 		public nfloat Left => X;
 		public nfloat Right => X + Width;

@@ -17,7 +17,7 @@ namespace CoreText
 			}
 		}
 
-		// A font whose PostScript name is already registered is refused, as on iOS.
+		// A font whose PostScript name is already registered is refused, as on iOS, but without an error object.
 		public static bool RegisterGraphicsFont (CGFont font, out NSError error)
 		{
 			error = null;

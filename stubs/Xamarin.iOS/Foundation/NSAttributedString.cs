@@ -19,8 +19,6 @@ namespace Foundation
 		{
 			Runs.Add ((str ?? throw new ArgumentNullException (nameof (str)), attributes));
 		}
-
-		public string Value => string.Concat (Runs.Select (r => r.Text));
 	}
 
 	[Register ("NSMutableAttributedString", true)]

@@ -20,12 +20,11 @@ namespace Foundation
 	[Register ("NSTimeZone", true)]
 	public class NSTimeZone : NSObject
 	{
-		// A time zone by name; its tzfile data is not read.
+		// A time zone by name; neither the name nor its tzfile data is kept.
 		public NSTimeZone (string name, NSData data)
 		{
-			Name = name ?? throw new ArgumentNullException (nameof (name));
+			if (name == null)
+				throw new ArgumentNullException (nameof (name));
 		}
-
-		public string Name { get; }
 	}
 }

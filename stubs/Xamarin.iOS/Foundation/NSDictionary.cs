@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Foundation
 {
@@ -21,12 +20,6 @@ namespace Foundation
 			dict [key] = obj;
 			return dict;
 		}
-
-		public nuint Count => (nuint) items.Count;
-
-		public NSObject [] Keys => items.Keys.ToArray ();
-
-		public NSObject [] Values => items.Values.ToArray ();
 
 		// Setting null removes the entry.
 		public NSObject this [NSObject key] {

@@ -16,8 +16,6 @@ namespace Foundation
 
 		public static NSIndexPath FromItemSection (nint item, nint section) => new NSIndexPath ((int) item, (int) section);
 
-		public static NSIndexPath FromRowSection (nint row, nint section) => new NSIndexPath ((int) row, (int) section);
-
 		public override bool IsEqual (NSObject anObject) => anObject is NSIndexPath other && other.Row == Row && other.Section == Section;
 
 		public override nuint GetNativeHash () => (nuint) (uint) (Section * 65599 + Row);

@@ -44,11 +44,6 @@ namespace ObjCRuntime
 
 		public IntPtr SuperClass => data?.Super?.Handle ?? IntPtr.Zero;
 
-		// The managed type of the class (null for a handle that is no class).
-		internal Type Type => data?.Type;
-
-		public static IntPtr GetHandle (string name) => new Class (name).Handle;
-
 		internal static Data Get (Type type)
 		{
 			if (type == null || !typeof (NSObject).IsAssignableFrom (type))

@@ -98,16 +98,7 @@ namespace ObjCRuntime
 
 		// _UICreateScreenUIImage: the key window drawn at the main screen's size and scale.
 		[UnmanagedCallersOnly]
-		static IntPtr CreateScreenImage () => Guard (() => {
-			var screen = UIScreen.MainScreen;
-			UIGraphics.BeginImageContextWithOptions (screen.Bounds.Size, true, screen.Scale);
-			try {
-				UIApplication.SharedApplication.KeyWindow?.DrawViewHierarchy (screen.Bounds, false);
-				return Runtime.Keep (UIGraphics.GetImageFromCurrentImageContext ());
-			} finally {
-				UIGraphics.EndImageContext ();
-			}
-		});
+		static IntPtr CreateScreenImage () => Guard (() => Runtime.Keep (UIScreen.MainScreen.Capture ()));
 
 		// The system log is empty: a query can be made, a search finds nothing.
 		[UnmanagedCallersOnly]

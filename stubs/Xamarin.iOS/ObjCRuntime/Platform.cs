@@ -27,14 +27,6 @@ namespace ObjCRuntime
 	// The stand-in's members carry no availability attributes: everything counts as available.
 	public abstract class AvailabilityBaseAttribute : Attribute
 	{
-		protected AvailabilityBaseAttribute (AvailabilityKind kind, PlatformName platform, Version version, PlatformArchitecture architecture)
-		{
-			AvailabilityKind = kind;
-			Platform = platform;
-			Version = version;
-			Architecture = architecture;
-		}
-
 		public AvailabilityKind AvailabilityKind { get; }
 		public PlatformName Platform { get; }
 		public Version Version { get; }

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using CoreGraphics;
 using Foundation;
@@ -15,7 +15,8 @@ namespace ObjCRuntime
 		static readonly object gate = new object ();
 		static readonly Dictionary<IntPtr, WeakReference<NSObject>> objects = new Dictionary<IntPtr, WeakReference<NSObject>> ();
 		static readonly Dictionary<IntPtr, Class.Data> allocated = new Dictionary<IntPtr, Class.Data> ();
-		static readonly Dictionary<(IntPtr, IntPtr), NSObject> associated = new Dictionary<(IntPtr, IntPtr), NSObject> ();
+		// Each object's associated objects by key, held as long as the object lives.
+		static readonly ConditionalWeakTable<NSObject, Dictionary<IntPtr, NSObject>> associated = new ConditionalWeakTable<NSObject, Dictionary<IntPtr, NSObject>> ();
 		static readonly NSObject [] kept = new NSObject [1024];
 		static int keptNext, sweepAt = 4096;
 		[ThreadStatic] static IntPtr adoptable;
@@ -76,21 +77,27 @@ namespace ObjCRuntime
 				return allocated.TryGetValue (handle, out var data) ? data : null;
 		}
 
+		// An object that is not (or no longer) registered has no associated objects.
 		internal static void SetAssociatedObject (IntPtr obj, IntPtr key, IntPtr value)
 		{
+			var owner = GetNSObject (obj);
+			if (owner == null)
+				return;
 			var target = GetNSObject (value);
 			lock (gate) {
+				var values = associated.GetOrCreateValue (owner);
 				if (target == null)
-					associated.Remove ((obj, key));
+					values.Remove (key);
 				else
-					associated [(obj, key)] = target;
+					values [key] = target;
 			}
 		}
 
 		internal static IntPtr GetAssociatedObject (IntPtr obj, IntPtr key)
 		{
+			var owner = GetNSObject (obj);
 			lock (gate)
-				return associated.TryGetValue ((obj, key), out var value) ? value.Handle : IntPtr.Zero;
+				return owner != null && associated.TryGetValue (owner, out var values) && values.TryGetValue (key, out var value) ? value.Handle : IntPtr.Zero;
 		}
 
 		// respondsToSelector: (or instancesRespondToSelector: with classSide false on a class).
@@ -180,20 +187,15 @@ namespace ObjCRuntime
 			var values = new object [parameters.Length];
 			for (int i = 0, next = 0; i < parameters.Length; i++)
 				values [i] = FromNative (parameters [i].ParameterType, ref next, args);
-			try {
-				if (export is ConstructorInfo ctor) {
-					adoptable = receiver;
-					try {
-						return ctor.Invoke (values);
-					} finally {
-						adoptable = IntPtr.Zero;
-					}
+			if (export is ConstructorInfo ctor) {
+				adoptable = receiver;
+				try {
+					return ctor.Invoke (BindingFlags.DoNotWrapExceptions, null, values, null);
+				} finally {
+					adoptable = IntPtr.Zero;
 				}
-				return export.Invoke (classSide ? null : obj, values);
-			} catch (TargetInvocationException e) when (e.InnerException != null) {
-				ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
-				throw;
 			}
+			return export.Invoke (classSide ? null : obj, BindingFlags.DoNotWrapExceptions, null, values, null);
 		}
 
 		// init on a handle that alloc reserved: the managed object, created through the type's (IntPtr) constructor
@@ -201,19 +203,14 @@ namespace ObjCRuntime
 		static NSObject Materialize (IntPtr handle, Class.Data cls)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			var ctor = cls.Type.GetConstructor (flags, null, new [] { typeof (IntPtr) }, null);
+			if (ctor != null)
+				return (NSObject) ctor.Invoke (BindingFlags.DoNotWrapExceptions, null, new object [] { handle }, null);
+			adoptable = handle;
 			try {
-				var ctor = cls.Type.GetConstructor (flags, null, new [] { typeof (IntPtr) }, null);
-				if (ctor != null)
-					return (NSObject) ctor.Invoke (new object [] { handle });
-				adoptable = handle;
-				try {
-					return (NSObject) Activator.CreateInstance (cls.Type, true);
-				} finally {
-					adoptable = IntPtr.Zero;
-				}
-			} catch (TargetInvocationException e) when (e.InnerException != null) {
-				ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
-				throw;
+				return (NSObject) Activator.CreateInstance (cls.Type, flags | BindingFlags.DoNotWrapExceptions, null, null, null);
+			} finally {
+				adoptable = IntPtr.Zero;
 			}
 		}
 

@@ -30,6 +30,21 @@ namespace UIKit
 		}
 
 		/// <summary>
+		/// Takes the bar's former items off it and puts the given ones (without nulls) on it; returns them.
+		/// </summary>
+		internal static T[] Attach<T> (UIView bar, T[] previous, T[] items) where T : UIBarItem
+		{
+			foreach (var item in previous) {
+				if (item.Bar == bar)
+					item.Bar = null;
+			}
+			var attached = (items ?? new T [0]).Where (i => i != null).ToArray ();
+			foreach (var item in attached)
+				item.Bar = bar;
+			return attached;
+		}
+
+		/// <summary>
 		/// Keeps the given item views as the bar's last subviews, in item order, and takes out the views of former items.
 		/// </summary>
 		internal static void Install (UIView bar, List<UIView> itemViews, List<UIView> previous)
@@ -94,7 +109,7 @@ namespace UIKit
 		}
 
 		/// <summary>
-		/// The view that draws the item in its bar, if it is shown in one.
+		/// The view that stands for the item in its bar, if it is shown in one.
 		/// </summary>
 		internal virtual UIView ItemView {
 			get { return null; }
@@ -107,52 +122,25 @@ namespace UIKit
 		}
 	}
 
-	/// <summary>
-	/// The view of an item without a custom view: it draws the item's title or image.
-	/// </summary>
-	internal class UIBarItemView : UIView
-	{
-		internal UIBarItemView (UIBarItem item)
-		{
-			Item = item;
-		}
-
-		internal UIBarItem Item { get; private set; }
-	}
-
+	// The views of items without a custom view, and of a navigation item's title: their text and images are not drawn here.
 	[Register ("UIToolbarButton")]
-	internal class UIToolbarButton : UIBarItemView
+	internal class UIToolbarButton : UIView
 	{
-		internal UIToolbarButton (UIBarItem item) : base (item)
-		{
-		}
 	}
 
 	[Register ("UINavigationButton")]
-	internal class UINavigationButton : UIBarItemView
+	internal class UINavigationButton : UIView
 	{
-		internal UINavigationButton (UIBarItem item) : base (item)
-		{
-		}
 	}
 
 	[Register ("UITabBarButton")]
-	internal class UITabBarButton : UIBarItemView
+	internal class UITabBarButton : UIView
 	{
-		internal UITabBarButton (UIBarItem item) : base (item)
-		{
-		}
 	}
 
 	[Register ("UINavigationItemView")]
 	internal class UINavigationItemView : UIView
 	{
-		internal UINavigationItemView (UINavigationItem item)
-		{
-			Item = item;
-		}
-
-		internal UINavigationItem Item { get; private set; }
 	}
 
 	[Register ("UIBarButtonItem")]
@@ -217,7 +205,7 @@ namespace UIKit
 			if (IsSpace)
 				return null;
 			if (buttonView == null)
-				buttonView = navigationBar ? (UIView) new UINavigationButton (this) : new UIToolbarButton (this);
+				buttonView = navigationBar ? (UIView) new UINavigationButton () : new UIToolbarButton ();
 			return buttonView;
 		}
 
@@ -345,22 +333,10 @@ namespace UIKit
 
 		public UIBarButtonItem[] LeftBarButtonItems {
 			get { return leftItems; }
-			set { SetLeftBarButtonItems (value, false); }
 		}
 
 		public UIBarButtonItem[] RightBarButtonItems {
 			get { return rightItems; }
-			set { SetRightBarButtonItems (value, false); }
-		}
-
-		public UIBarButtonItem LeftBarButtonItem {
-			get { return leftItems.FirstOrDefault (); }
-			set { SetLeftBarButtonItems (value == null ? null : new [] { value }, false); }
-		}
-
-		public UIBarButtonItem RightBarButtonItem {
-			get { return rightItems.FirstOrDefault (); }
-			set { SetRightBarButtonItems (value == null ? null : new [] { value }, false); }
 		}
 
 		public void SetLeftBarButtonItems (UIBarButtonItem[] items, bool animated)
@@ -383,7 +359,7 @@ namespace UIKit
 				if (titleView != null)
 					return titleView;
 				if (titleLabelView == null)
-					titleLabelView = new UINavigationItemView (this);
+					titleLabelView = new UINavigationItemView ();
 				return titleLabelView;
 			}
 		}
@@ -418,11 +394,6 @@ namespace UIKit
 		public bool PrefersLargeTitles { get; set; }
 
 		public UIStringAttributes TitleTextAttributes { get; set; }
-
-		public UINavigationItem[] Items {
-			get { return items.ToArray (); }
-			set { SetItems (value, false); }
-		}
 
 		internal UINavigationItem TopItem {
 			get { return items.LastOrDefault (); }
@@ -515,20 +486,9 @@ namespace UIKit
 
 		public UIColor BarTintColor { get; set; }
 
-		public UIBarButtonItem[] Items {
-			get { return items; }
-			set { SetItems (value, false); }
-		}
-
 		public void SetItems (UIBarButtonItem[] items, bool animated)
 		{
-			foreach (var item in this.items) {
-				if (item.Bar == this)
-					item.Bar = null;
-			}
-			this.items = (items ?? new UIBarButtonItem [0]).Where (i => i != null).ToArray ();
-			foreach (var item in this.items)
-				item.Bar = this;
+			this.items = BarMetrics.Attach (this, this.items, items);
 			LayoutItems ();
 		}
 
@@ -604,20 +564,9 @@ namespace UIKit
 
 		public UITabBarItem SelectedItem { get; set; }
 
-		public UITabBarItem[] Items {
-			get { return items; }
-			set { SetItems (value, false); }
-		}
-
 		public void SetItems (UITabBarItem[] items, bool animated)
 		{
-			foreach (var item in this.items) {
-				if (item.Bar == this)
-					item.Bar = null;
-			}
-			this.items = (items ?? new UITabBarItem [0]).Where (i => i != null).ToArray ();
-			foreach (var item in this.items)
-				item.Bar = this;
+			this.items = BarMetrics.Attach (this, this.items, items);
 			if (SelectedItem != null && !this.items.Contains (SelectedItem))
 				SelectedItem = null;
 			LayoutItems ();
@@ -639,7 +588,7 @@ namespace UIKit
 			for (int i = 0; i < items.Length; i++) {
 				var item = items [i];
 				if (item.button == null)
-					item.button = new UITabBarButton (item);
+					item.button = new UITabBarButton ();
 				views.Add (item.button);
 			}
 			BarMetrics.Install (this, views, itemViews);
@@ -682,7 +631,5 @@ namespace UIKit
 		public bool ShowsScopeBar { get; set; }
 
 		public string[] ScopeButtonTitles { get; set; }
-
-		public nint SelectedScopeButtonIndex { get; set; }
 	}
 }

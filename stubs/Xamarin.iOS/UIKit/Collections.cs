@@ -39,10 +39,6 @@ namespace UIKit
 		}
 
 		public CGRect Frame { get; set; }
-
-		public NSIndexPath IndexPath { get; set; }
-
-		public string RepresentedElementKind { get; internal set; }
 	}
 
 	[Register ("UICollectionViewLayout")]
@@ -192,7 +188,7 @@ namespace UIKit
 				if (indexPath.Item >= 0 && indexPath.Item < items.Count)
 					frame = items [indexPath.Item];
 			}
-			return new UICollectionViewLayoutAttributes { Frame = frame, IndexPath = indexPath };
+			return new UICollectionViewLayoutAttributes { Frame = frame };
 		}
 
 		public override UICollectionViewLayoutAttributes LayoutAttributesForSupplementaryView (NSString kind, NSIndexPath indexPath)
@@ -203,7 +199,7 @@ namespace UIKit
 				var section = sections [indexPath.Section];
 				frame = kind == UICollectionElementKindSectionKey.Header ? section.Header : kind == UICollectionElementKindSectionKey.Footer ? section.Footer : CGRect.Empty;
 			}
-			return new UICollectionViewLayoutAttributes { Frame = frame, IndexPath = indexPath, RepresentedElementKind = kind?.ToString () };
+			return new UICollectionViewLayoutAttributes { Frame = frame };
 		}
 	}
 
@@ -370,11 +366,6 @@ namespace UIKit
 			}
 		}
 
-		public UICollectionViewDelegate Delegate {
-			get { return weakDelegate as UICollectionViewDelegate; }
-			set { WeakDelegate = value; }
-		}
-
 		public UIView BackgroundView {
 			get { return backgroundView; }
 			set {
@@ -483,12 +474,6 @@ namespace UIKit
 		public UICollectionViewLayoutAttributes GetLayoutAttributesForSupplementaryElement (NSString elementKind, NSIndexPath indexPath)
 		{
 			return layout.LayoutAttributesForSupplementaryView (elementKind, indexPath);
-		}
-
-		public void ReloadData ()
-		{
-			loaded = false;
-			SetNeedsLayout ();
 		}
 
 		/// <summary>

@@ -153,10 +153,6 @@ namespace UIKit
 
 		#region Hierarchy
 
-		public UIViewController ParentViewController {
-			get { return parent; }
-		}
-
 		public UIViewController[] ChildViewControllers {
 			get { return children.ToArray (); }
 		}
@@ -387,25 +383,6 @@ namespace UIKit
 
 		internal UIViewController TopViewController {
 			get { return Children.LastOrDefault (); }
-		}
-
-		public UIViewController[] ViewControllers {
-			get { return ChildViewControllers; }
-			set { SetViewControllers (value, false); }
-		}
-
-		/// <summary>
-		/// Replaces the stack: the last controller given is the top one.
-		/// </summary>
-		public virtual void SetViewControllers (UIViewController[] controllers, bool animated)
-		{
-			foreach (var child in Children.ToArray ())
-				child.RemoveFromParentViewController ();
-			if (controllers != null) {
-				foreach (var child in controllers)
-					base.AddChildViewController (child);
-			}
-			RefreshBars ();
 		}
 
 		public virtual void PushViewController (UIViewController viewController, bool animated)

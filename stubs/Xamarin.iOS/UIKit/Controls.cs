@@ -87,10 +87,6 @@ namespace UIKit
 			return button;
 		}
 
-		public UIButtonType ButtonType {
-			get { return buttonType; }
-		}
-
 		/// <summary>
 		/// A state without a value of its own shows the normal state's, as on the device.
 		/// </summary>
@@ -123,11 +119,6 @@ namespace UIKit
 		public void SetAttributedTitle (NSAttributedString title, UIControlState state)
 		{
 			SetForState (attributedTitles, title, state);
-		}
-
-		public NSAttributedString GetAttributedTitle (UIControlState state)
-		{
-			return ForState (attributedTitles, state);
 		}
 
 		public void SetTitleColor (UIColor color, UIControlState forState)
@@ -188,8 +179,6 @@ namespace UIKit
 		public bool AdjustsImageWhenDisabled { get; set; } = true;
 
 		public bool ShowsTouchWhenHighlighted { get; set; }
-
-		public bool ReverseTitleShadowWhenHighlighted { get; set; }
 	}
 
 	[Register ("UILabel")]
@@ -619,11 +608,6 @@ namespace UIKit
 		{
 		}
 
-		public UIProgressView (UIProgressViewStyle style) : this ()
-		{
-			Style = style;
-		}
-
 		protected internal UIProgressView (IntPtr handle) : base (handle)
 		{
 		}
@@ -779,22 +763,9 @@ namespace UIKit
 
 		public bool ShowSelectionIndicator { get; set; }
 
-		public nint RowsInComponent (nint component)
-		{
-			return Model == null ? 0 : Model.GetRowsInComponent (this, component);
-		}
-
 		public void Select (nint row, nint component, bool animated)
 		{
 			selectedRows [component] = row;
-		}
-
-		public nint SelectedRowInComponent (nint component)
-		{
-			nint row;
-			if (selectedRows.TryGetValue (component, out row))
-				return row;
-			return RowsInComponent (component) > 0 ? 0 : -1;
 		}
 	}
 

@@ -73,10 +73,6 @@ namespace UIKit
 			set { priority = value; }
 		}
 
-		public string Identifier { get; set; }
-
-		public bool ShouldBeArchived { get; set; }
-
 		/// <summary>
 		/// The view the constraint is installed on; a constraint is active while it has one.
 		/// </summary>

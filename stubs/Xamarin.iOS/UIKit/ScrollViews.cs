@@ -109,8 +109,6 @@ namespace UIKit
 		public nfloat MinimumZoomScale { get; set; } = 1;
 
 		public nfloat MaximumZoomScale { get; set; } = 1;
-
-		public nfloat ZoomScale { get; set; } = 1;
 	}
 
 	[Register ("_UIScrollViewScrollIndicator")]
@@ -149,7 +147,5 @@ namespace UIKit
 		public bool Selectable { get; set; } = true;
 
 		public UIDataDetectorType DataDetectorTypes { get; set; }
-
-		public UIEdgeInsets TextContainerInset { get; set; } = new UIEdgeInsets (8, 0, 8, 0);
 	}
 }

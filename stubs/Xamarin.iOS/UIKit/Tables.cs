@@ -411,10 +411,6 @@ namespace UIKit
 
 		public UITableViewCellAccessory EditingAccessory { get; set; }
 
-		public UIView AccessoryView { get; set; }
-
-		public UIView EditingAccessoryView { get; set; }
-
 		public UITableViewCellSelectionStyle SelectionStyle { get; set; } = UITableViewCellSelectionStyle.Blue;
 
 		public nint IndentationLevel { get; set; }
@@ -453,10 +449,6 @@ namespace UIKit
 			AddSubview (contentView);
 		}
 
-		public UIView ContentView {
-			get { return contentView; }
-		}
-
 		public UILabel TextLabel {
 			get {
 				if (textLabel == null) {
@@ -466,8 +458,6 @@ namespace UIKit
 				return textLabel;
 			}
 		}
-
-		public string ReuseIdentifier { get; internal set; }
 
 		internal override void LayoutContent ()
 		{

@@ -1,8 +1,5 @@
 // Stand-in for UIKit's UIApplication (the iOS platform cannot run here): the shared application, its key window and the main entry point.
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -57,26 +54,13 @@ namespace UIKit
 			MainLoop.Run (() => appDelegate?.FinishedLaunching (app, null));
 		}
 
-		// A class of the loaded assemblies (the entry assembly first) by its registered name, its name or its full name.
+		// The class registered under the name (as the runtime finds classes), which must be a concrete baseType.
 		static Type FindClass (string name, Type baseType)
 		{
-			var assemblies = new [] { Assembly.GetEntryAssembly () }.Concat (AppDomain.CurrentDomain.GetAssemblies ()).Where (a => a != null).Distinct ();
-			foreach (var assembly in assemblies) {
-				Type [] types;
-				try {
-					types = assembly.GetTypes ();
-				} catch (ReflectionTypeLoadException e) {
-					types = e.Types;
-				}
-				foreach (var type in types) {
-					if (type == null || type.IsAbstract || !baseType.IsAssignableFrom (type))
-						continue;
-					var register = type.GetCustomAttribute<RegisterAttribute> (false);
-					if ((register?.Name ?? type.Name) == name || type.FullName == name)
-						return type;
-				}
-			}
-			throw new InvalidOperationException (string.Format ("Unable to instantiate the UIApplication {0} instance. No class named {1} is loaded.", baseType == typeof (UIApplication) ? "principal class" : "delegate", name));
+			var type = Class.Get (new Class (name).Handle)?.Type;
+			if (type == null || type.IsAbstract || !baseType.IsAssignableFrom (type))
+				throw new InvalidOperationException (string.Format ("Unable to instantiate the UIApplication {0} instance. No class named {1} is loaded.", baseType == typeof (UIApplication) ? "principal class" : "delegate", name));
+			return type;
 		}
 	}
 }

@@ -44,7 +44,6 @@ namespace UIKit
 		public string Name { get; }
 		public string FamilyName { get; }
 		public nfloat PointSize { get; }
-		public nfloat LineHeight => PointSize * 1.2f;
 
 		public static nfloat SystemFontSize => 14;
 		public static nfloat ButtonFontSize => 18;

@@ -1,7 +1,6 @@
 // Stand-in for UIKit's UIImage (the iOS platform cannot run here): an RGBA bitmap with a scale; PNG is the only file format.
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -33,23 +32,15 @@ namespace UIKit
 
 		public CGImage CGImage => image;
 
-		public nfloat CurrentScale => scale;
-
 		public CGSize Size => image == null ? CGSize.Empty : new CGSize (image.Width / scale, image.Height / scale);
 
-		public static UIImage FromImage (CGImage image) => new UIImage (image);
-
-		// Both go through the class's method table, so a swizzled loader answers first.
-		public static UIImage FromBundle (string name) => SendLoader ("imageNamed:", name);
-
-		public static UIImage FromFile (string filename) => SendLoader ("imageWithContentsOfFile:", filename);
-
-		static UIImage SendLoader (string selector, string argument)
+		// Goes through the class's method table, so a swizzled imageNamed: answers first.
+		public static UIImage FromBundle (string name)
 		{
-			if (argument == null)
-				throw new ArgumentNullException (nameof (argument));
-			var str = new NSString (argument);
-			var result = Messaging.SendClassIntPtr (typeof (UIImage), selector, str.Handle);
+			if (name == null)
+				throw new ArgumentNullException (nameof (name));
+			var str = new NSString (name);
+			var result = Messaging.SendClassIntPtr (typeof (UIImage), "imageNamed:", str.Handle);
 			GC.KeepAlive (str);
 			return Runtime.GetNSObject<UIImage> (result);
 		}
@@ -96,10 +87,7 @@ namespace UIKit
 		{
 			if (data == null)
 				throw new ArgumentNullException (nameof (data));
-			var bytes = new byte [(int) data.Length];
-			if (bytes.Length > 0)
-				Marshal.Copy (data.Bytes, bytes, 0, bytes.Length);
-			var pixels = Png.Decode (bytes, out int width, out int height);
+			var pixels = Png.Decode (data.ToArray (), out int width, out int height);
 			return pixels == null ? null : new UIImage (new CGImage (width, height, pixels));
 		}
 

@@ -34,7 +34,7 @@ namespace UIKit
 
 	public static class NSStringDrawing
 	{
-		// Text is not drawn here (nothing but background colours is).
+		// Text is not drawn here.
 		public static void DrawString (this NSString str, CGPoint point, UIStringAttributes attributes)
 		{
 		}

@@ -32,7 +32,7 @@ namespace UIKit
 		CALayer layer;
 		bool needsLayout = true;
 		bool opaque = true;
-		UIColor backgroundColor, tintColor;
+		UIColor backgroundColor;
 		float huggingHorizontal = 250, huggingVertical = 250, compressionHorizontal = 750, compressionVertical = 750;
 		NSObject[] layoutVariables;
 
@@ -89,7 +89,6 @@ namespace UIKit
 
 		public virtual CGPoint Center {
 			get { return new CGPoint (frame.X + frame.Width / 2, frame.Y + frame.Height / 2); }
-			set { frame = new CGRect (value.X - frame.Width / 2, value.Y - frame.Height / 2, frame.Width, frame.Height); }
 		}
 
 		void SizeChanged ()
@@ -151,7 +150,6 @@ namespace UIKit
 			view.superview = this;
 			view.needsLayout = true;
 			needsLayout = true;
-			SubviewAdded (view);
 		}
 
 		public void InsertSubviewBelow (UIView view, UIView siblingSubview)
@@ -190,7 +188,6 @@ namespace UIKit
 			parent.needsLayout = true;
 			if (staysInSuperview)
 				return;
-			parent.SubviewRemoved (this);
 			var removed = new HashSet<IntPtr> (SelfAndDescendants ().Select (v => v.Handle));
 			for (var ancestor = parent; ancestor != null; ancestor = ancestor.superview) {
 				foreach (var c in ancestor.constraints.ToArray ()) {
@@ -198,14 +195,6 @@ namespace UIKit
 						ancestor.RemoveConstraint (c);
 				}
 			}
-		}
-
-		internal virtual void SubviewAdded (UIView view)
-		{
-		}
-
-		internal virtual void SubviewRemoved (UIView view)
-		{
 		}
 
 		internal IEnumerable<UIView> SelfAndDescendants ()
@@ -235,13 +224,7 @@ namespace UIKit
 			set { backgroundColor = value; }
 		}
 
-		/// <summary>
-		/// Without a colour of its own a view shows its superview's tint.
-		/// </summary>
-		public virtual UIColor TintColor {
-			get { return tintColor ?? superview?.TintColor; }
-			set { tintColor = value; }
-		}
+		public virtual UIColor TintColor { get; set; }
 
 		public bool ClipsToBounds { get; set; }
 
@@ -320,22 +303,12 @@ namespace UIKit
 				superview.needsLayout = true;
 		}
 
-		public float ContentHuggingPriority (UILayoutConstraintAxis axis)
-		{
-			return axis == UILayoutConstraintAxis.Horizontal ? huggingHorizontal : huggingVertical;
-		}
-
 		public void SetContentHuggingPriority (float priority, UILayoutConstraintAxis axis)
 		{
 			if (axis == UILayoutConstraintAxis.Horizontal)
 				huggingHorizontal = priority;
 			else
 				huggingVertical = priority;
-		}
-
-		public float ContentCompressionResistancePriority (UILayoutConstraintAxis axis)
-		{
-			return axis == UILayoutConstraintAxis.Horizontal ? compressionHorizontal : compressionVertical;
 		}
 
 		public void SetContentCompressionResistancePriority (float priority, UILayoutConstraintAxis axis)
@@ -357,10 +330,6 @@ namespace UIKit
 		#endregion
 
 		#region Constraints
-
-		public NSLayoutConstraint[] Constraints {
-			get { return constraints.ToArray (); }
-		}
 
 		public void AddConstraint (NSLayoutConstraint constraint)
 		{

@@ -30,10 +30,13 @@ namespace UIKit
 			Track ();
 		}
 
+		// The windows that are gone are dropped as new ones come.
 		void Track ()
 		{
-			lock (windows)
+			lock (windows) {
+				windows.RemoveAll (w => !w.TryGetTarget (out _));
 				windows.Add (new WeakReference<UIWindow> (this));
+			}
 		}
 
 		/// <summary>
@@ -65,7 +68,6 @@ namespace UIKit
 		{
 			var live = new List<UIWindow> ();
 			lock (windows) {
-				windows.RemoveAll (w => !w.TryGetTarget (out _));
 				foreach (var reference in windows) {
 					if (reference.TryGetTarget (out var window) && (!onlyVisibleWindows || !window.Hidden))
 						live.Add (window);

@@ -1,7 +1,5 @@
 // Stand-in for UIKit's stack, effect and web views and gesture recognizers (the iOS platform cannot run here): plain behaviour only.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -9,13 +7,11 @@ using ObjCRuntime;
 namespace UIKit
 {
 	/// <summary>
-	/// Arranged subviews are subviews in a list of their own; their frames stay where they are put (no stacking is solved).
+	/// Arranged subviews are subviews; their frames stay where they are put (no stacking is solved).
 	/// </summary>
 	[Register ("UIStackView")]
 	public class UIStackView : UIView
 	{
-		readonly List<UIView> arrangedSubviews = new List<UIView> ();
-
 		public UIStackView ()
 		{
 		}
@@ -24,23 +20,10 @@ namespace UIKit
 		{
 		}
 
-		public UIView[] ArrangedSubviews {
-			get { return arrangedSubviews.ToArray (); }
-		}
-
 		public void AddArrangedSubview (UIView view)
 		{
-			if (view == null)
-				return;
-			arrangedSubviews.Remove (view);
-			arrangedSubviews.Add (view);
-			if (view.Superview != this)
+			if (view != null && view.Superview != this)
 				AddSubview (view);
-		}
-
-		internal override void SubviewRemoved (UIView view)
-		{
-			arrangedSubviews.Remove (view);
 		}
 
 		public UILayoutConstraintAxis Axis { get; set; }
@@ -79,12 +62,11 @@ namespace UIKit
 		{
 		}
 
+		// Nothing is blurred here, so the style is not kept.
 		public static UIBlurEffect FromStyle (UIBlurEffectStyle style)
 		{
-			return new UIBlurEffect { Style = style };
+			return new UIBlurEffect ();
 		}
-
-		internal UIBlurEffectStyle Style { get; private set; }
 	}
 
 	/// <summary>
