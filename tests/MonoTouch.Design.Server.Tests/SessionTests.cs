@@ -19,24 +19,25 @@ namespace MonoTouch.Design.Server.Tests
 				Assert.NotEqual (first.Id, second.Id);
 				Assert.Equal (new Version (10, 3), first.IosVersion);
 				Assert.Equal (new Version (8, 3, 3), first.XcodeVersion);
-				Assert.NotEmpty (first.DataPack);
+				// The Xcode 9 folder of the data pack is left out for the stand-in's Xcode 8.3.3.
+				Assert.Equal (new [] { "IBLayoutSpacing.strings", "IBSimulatedScreenSizes.plist" }, first.DataPack.Select (e => e.Filename).OrderBy (n => n));
 				Assert.NotEmpty (first.FontLibrary.SystemFonts);
-				Assert.Contains ("en_US", first.LocaleRegistry.Keys);
-				Assert.Equal (first.LocaleRegistry.Keys.OrderBy (k => k, StringComparer.Ordinal), first.LocaleRegistry.Keys);
-				Assert.NotEmpty (first.DefaultPredefinedColors);
+				Assert.Equal ("English (United States)", first.LocaleRegistry ["en_US"]);
+				Assert.Equal (first.LocaleRegistry.Keys.OrderBy (k => k), first.LocaleRegistry.Keys);
+				Assert.Equal (UIColorConverter.ColorToString (UIKit.UIColor.White, true), first.DefaultPredefinedColors.Single (c => c.DisplayName == "White Color").Color);
+
+				var response = server.Send (new CommandRequest { Verb = RequestVerb.GET, Path = "/1/nothing" });
+				Assert.Equal (404, response.Status);
+				Assert.Equal ("Couldn't GET /1/nothing", response.Exception.Message);
 			}
 		}
 
 		[Fact]
-		public void AnswersUnknownPathsWith404AndFailingHandlersWith500 ()
+		public void AnswersAFailingHandlerWith500 ()
 		{
 			using (var server = new ServerProcess ()) {
-				var response = server.Send (new CommandRequest { Verb = RequestVerb.GET, Path = "/1/nothing" });
-				Assert.Equal (404, response.Status);
-				Assert.Equal ("Couldn't GET /1/nothing", response.Exception.Message);
-
 				var id = server.CreateSession ();
-				response = server.Send (new CommandRequest<string> { Verb = RequestVerb.POST, Path = "/1/session/" + id + "/xml", Payload = "<unknown/>" });
+				var response = server.Send (new CommandRequest<string> { Verb = RequestVerb.POST, Path = "/1/session/" + id + "/xml", Payload = "<unknown/>" });
 				Assert.Equal (500, response.Status);
 				Assert.Contains ("NotSupportedException", response.Exception.ToString ());
 			}
