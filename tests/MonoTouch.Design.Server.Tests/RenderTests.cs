@@ -113,6 +113,9 @@ namespace MonoTouch.Design.Server.Tests
 				Assert.Equal (new RectangleF (0, 0, 375, 667), main.Frame);
 				// Under the navigation controller's bar.
 				Assert.Equal (new RectangleF (0, 20, 375, 44), main.NavigationItem.Frame);
+				// Its bar button item is measured at the bar's right end.
+				var edit = Assert.IsType<ProxiedBarButtonItem> (main.NavigationItem.Subviews.Single ());
+				Assert.True (edit.Frame.X > 187 && edit.Frame.Right <= 375 && edit.Frame.Height == 44, edit.Frame.ToString ());
 
 				// Every view outside the static table's sections has the frame of the document, and a PNG of that size at scale 2.
 				foreach (var rect in XDocument.Parse (text).Descendants ("rect").Where (r => (string)r.Attribute ("key") == "frame" && !r.Ancestors ("sections").Any ())) {

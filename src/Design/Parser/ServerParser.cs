@@ -793,23 +793,25 @@ namespace MonoTouch.Design
 			switch (context.ElementKey) {
 			case "leftBarButtonItem":
 				model.LeftBarButtonItems.Add (ParseChild (context, element) as ProxiedBarButtonItem);
-				return true;
+				break;
 			case "rightBarButtonItem":
 				model.RightBarButtonItems.Add (ParseChild (context, element) as ProxiedBarButtonItem);
-				return true;
+				break;
 			case "titleView":
 				model.TitleView = ParseChild (context, element) as ProxiedView;
 				return true;
+			default:
+				if (context.LocalName == "leftBarButtonItems")
+					model.LeftBarButtonItems.AddRange (ParseChildren<ProxiedBarButtonItem> (context));
+				else if (context.LocalName == "rightBarButtonItems")
+					model.RightBarButtonItems.AddRange (ParseChildren<ProxiedBarButtonItem> (context));
+				else
+					return false;
+				break;
 			}
-			switch (context.LocalName) {
-			case "leftBarButtonItems":
-				model.LeftBarButtonItems.AddRange (ParseChildren<ProxiedBarButtonItem> (context));
-				return true;
-			case "rightBarButtonItems":
-				model.RightBarButtonItems.AddRange (ParseChildren<ProxiedBarButtonItem> (context));
-				return true;
-			}
-			return false;
+			// The bar button items are the item's subviews too, so they are measured and rendered with it.
+			model.SetSubviews (model.LeftBarButtonItems.Concat (model.RightBarButtonItems).ToArray ());
+			return true;
 		}
 
 		/// <summary>

@@ -133,6 +133,8 @@ namespace UIKit
 
 		public NSAttributedString AttributedText { get; set; }
 
+		public UITextAutocapitalizationType AutocapitalizationType { get; set; } = UITextAutocapitalizationType.Sentences;
+
 		public UIFont Font {
 			get { return font ?? (font = UIFont.SystemFontOfSize (12)); }
 			set { font = value; }
