@@ -39,6 +39,9 @@ namespace MonoTouch.Design.Server.Tests
 				Assert.Equal (new RectangleF (0, image.Frame.Bottom + 4, 136, 30), group.Frame);
 				Assert.Equal (group.Frame.Bottom + 4, button.Frame.Y);
 				Assert.Empty (group.Subviews);
+				// The missing image is drawn as the placeholder picture.
+				var placeholder = new Png (image.RenderedImage);
+				Assert.Contains (Enumerable.Range (0, placeholder.Width * placeholder.Height), i => (placeholder [i % placeholder.Width, i / placeholder.Width] & 0xFF) != 0);
 				// Every model carries a PNG of its frame at scale 2 and no error: the missing image and the
 				// empty group are drawn as placeholders.
 				foreach (var model in models.Skip (1)) {
