@@ -259,7 +259,7 @@ namespace MonoTouch.Design
 
 		public static CGColor ToCGColor(this Tuple<float,float,float,float> color)
 		{
-			return new CGColor(new CGColor(CGColorSpace.CreateGenericRgb(), new [] { (nfloat) color.Item1, (nfloat) color.Item2, (nfloat) color.Item3 }), (nfloat) color.Item4);
+			return new CGColor(new CGColor(CGColorSpace.CreateGenericRgb(), new [] { (nfloat) color.Item1, (nfloat) color.Item2, (nfloat) color.Item3, (nfloat) color.Item4 }), (nfloat) color.Item4);
 		}
 
 		public static bool CanGetRGBA(this UIColor color)

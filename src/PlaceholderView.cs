@@ -74,7 +74,7 @@ namespace MonoTouch.Design
 				// In legacy UI, a 10 point black frame outside the bounds is stroked twice with
 				// opposite shadows, so only the shadows show inside, clipped by ClipsToBounds.
 				if (NativeExtensions.ApplicationUsesLegacyUI) {
-					CGColor stroke = new CGColor (CGColorSpace.CreateGenericRgb (), new nfloat [] { 0, 0, 0 });
+					CGColor stroke = new CGColor (CGColorSpace.CreateGenericRgb (), new nfloat [] { 0, 0, 0, 1 });
 					ctx.SetStrokeColor (stroke);
 					ctx.SetLineWidth (10f);
 					rectangle.Inflate (10f, 10f);

@@ -277,9 +277,8 @@ namespace MonoTouch.Design
 		{
 			var result = new UIPickerView ();
 			result.Model = new DefaultPickerViewModel ();
-			// The picker shows the selection indicator only when the attribute is absent; any
-			// value present, even "YES", turns it off.
-			result.ShowSelectionIndicator = context.AsXElement.Attribute ("showsSelectionIndicator") == null;
+			// The attribute is written only when the selection indicator is shown.
+			result.ShowSelectionIndicator = context.AsXElement.Attribute ("showsSelectionIndicator") != null;
 			// Row 2 of the five sample rows puts the middle one under the selection bar; the model
 			// must keep at least three rows for this index to be valid.
 			result.Select (2, 0, false);
@@ -315,8 +314,8 @@ namespace MonoTouch.Design
 		{
 			var element = context.AsXElement;
 			return new UIPageControl {
-				CurrentPage = element.AttributeOrDefault ("currentPage", 0),
 				Pages = element.AttributeOrDefault ("numberOfPages", 3),
+				CurrentPage = element.AttributeOrDefault ("currentPage", 0),
 			};
 		}
 

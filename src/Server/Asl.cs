@@ -106,7 +106,7 @@ namespace MonoTouch.Design.Server
 			// After has to round down, which it does by default since
 			// we're converting from an integer measure of time to a fractional
 			long after_nsec, before_nsec = 0L;
-			long after_sec = ConvertToUnixTimestamp (after, out after_nsec), before_sec = before != null ? ConvertToUnixTimestamp (before.Value, out before_nsec, roundUp: true) : 0L;
+			long after_sec = ConvertToUnixTimestamp (after, out after_nsec), before_sec = before != null ? ConvertToUnixTimestamp (before.Value, out before_nsec) : 0L;
 
 			LoggingService.LogInfo ("Using ASL to search for constraints from {0}.{1:D9} to {2}.{3:D9}", after_sec, after_nsec, before_sec, before_nsec);
 
@@ -117,7 +117,7 @@ namespace MonoTouch.Design.Server
 				if (before != null)
 					SetQuery (query, AslKeyTime, sec_value, AslOperator.GreaterOrEqual | AslOperator.Numeric);
 				else
-					SetQuery (query, AslKeyTime, sec_value, AslOperator.Greater | AslOperator.Numeric);
+					SetQuery (query, AslKeyTime, sec_value, AslOperator.GreaterOrEqual | AslOperator.Numeric);
 
 				// Executing the query.
 				response = Search (IntPtr.Zero, query);
@@ -160,6 +160,7 @@ namespace MonoTouch.Design.Server
 				}			
 			} finally {
 				// Memory deallocation.
+				FreeMessage (query);
 				if (response != IntPtr.Zero)
 					FreeResponse (response);
 				else if (message != IntPtr.Zero)

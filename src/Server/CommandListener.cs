@@ -10,6 +10,7 @@ using Xamarin.Forms.Previewer;
 using Xamarin.Designer;
 using MonoTouch.Design.XamlViewer;
 using UIKit;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using MonoTouch.Design.Server.Commands;
 
@@ -17,7 +18,7 @@ namespace MonoTouch.Design.Server
 {
 	abstract class RequestContext : IRequestContext
 	{
-		static readonly BinaryFormatter serializer = new BinaryFormatter ();
+		static readonly BinaryFormatter serializer = new BinaryFormatter { Binder = new RequestBinder () };
 
 		public CommandRequest Request { get; private set; }
 
@@ -38,10 +39,13 @@ namespace MonoTouch.Design.Server
 					parents.Enqueue (obj.Parent);
 					obj.Parent = null;
 				}
-				lock (serializer)
-					serializer.Serialize (stream, response);
-				foreach (var obj in response.Payload.OfType<ModelObject> ())
-					obj.Parent = parents.Dequeue ();
+				try {
+					lock (serializer)
+						serializer.Serialize (stream, response);
+				} finally {
+					foreach (var obj in response.Payload.OfType<ModelObject> ())
+						obj.Parent = parents.Dequeue ();
+				}
 			} else {
 				lock (serializer)
 					serializer.Serialize (stream, untypedResponse);
@@ -49,6 +53,36 @@ namespace MonoTouch.Design.Server
 		}
 
 		public abstract void SendResponse (CommandResponse response);
+
+		/// <summary>
+		/// Binds only the types that a request carries (the commands with their parameters and
+		/// payloads), so a request cannot make the formatter build any other object.
+		/// </summary>
+		class RequestBinder : SerializationBinder
+		{
+			static readonly Type [] expected = {
+				typeof (CommandRequest), typeof (CommandRequest<>), typeof (RequestVerb), typeof (XamlRenderInfo), typeof (SizeF),
+				typeof (ImageResource), typeof (ImageResource.ResourceType), typeof (AssemblyResource), typeof (string), typeof (byte),
+				typeof (Dictionary<,>), typeof (KeyValuePair<,>), Type.GetType ("System.Collections.Generic.GenericEqualityComparer`1"),
+			};
+
+			public override Type BindToType (string assemblyName, string typeName)
+			{
+				var type = Type.GetType (typeName + ", " + assemblyName, true);
+				if (!IsExpected (type))
+					throw new SerializationException ("A request cannot carry " + type);
+				return type;
+			}
+
+			static bool IsExpected (Type type)
+			{
+				if (type.IsArray)
+					return IsExpected (type.GetElementType ());
+				if (type.IsGenericType)
+					return expected.Contains (type.GetGenericTypeDefinition ()) && type.GetGenericArguments ().All (IsExpected);
+				return expected.Contains (type);
+			}
+		}
 	}
 
 	public abstract class CommandListener
@@ -373,7 +407,7 @@ namespace MonoTouch.Design.Server
 			Type formatType;
 			FileFormat format;
 			if (req.Parameters != null && req.Parameters.TryGetValue ("from", out fromType) &&
-				((formatType = Type.GetType (fromType)) != null))
+				((formatType = Type.GetType (fromType)) != null) && typeof (FileFormat).IsAssignableFrom (formatType))
 				format = (FileFormat)Activator.CreateInstance (formatType);
 			else
 				format = FileFormat.GetFormat (xml);

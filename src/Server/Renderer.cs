@@ -45,7 +45,7 @@ namespace MonoTouch.Design.Server
 			// followed by each of their interface children.
 			if (vc is ProxiedWKInterfaceController) {
 				var nsvc = (UIViewController)((ProxiedUiKitObject)vc).ProxiedObject;
-				Preflight ((ProxiedUiKitObject)vc, nsvc.View);
+				Preflight ((ProxiedUiKitObject)vc, nsvc.View, false);
 
 				foreach (var subview in ((ProxiedWKInterfaceController)vc).Subviews) {
 					Preflight (subview);

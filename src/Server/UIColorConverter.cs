@@ -47,9 +47,9 @@ namespace MonoTouch.Design.Server
 				byte a = (byte)(255f * alpha);
 				int argb = (a << 24) + (r << 16) + (g << 8) + b;
 
-				// Fully transparent colours drop to six digits unless forceAlpha, but x6 still
-				// prints all set bits, so only a zero alpha byte disappears.
-				if (a > 0 || forceAlpha)
+				// Colours that are not opaque keep their alpha digits, so a transparent colour is not
+				// read back as opaque; x6 still prints all set bits, so an opaque one has eight too.
+				if (a < 255 || forceAlpha)
 					return "#" + argb.ToString ("x8");
 				return "#" + argb.ToString ("x6");
 			}

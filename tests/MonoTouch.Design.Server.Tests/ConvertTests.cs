@@ -49,6 +49,8 @@ namespace MonoTouch.Design.Server.Tests
 				Assert.Equal (current, Convert (server, current).Payload);
 				var forced = XDocument.Parse (Convert (server, current, "MonoTouch.Design.LegacyStoryboardFileFormat").Payload).Root;
 				Assert.Equal ("12121", (string)forced.Attribute ("toolsVersion"));
+				// A `from` naming a type that is no format is not created; the document's own format is used.
+				Assert.Equal (current, Convert (server, current, "System.Text.StringBuilder").Payload);
 			}
 		}
 

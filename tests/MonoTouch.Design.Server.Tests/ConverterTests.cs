@@ -49,7 +49,8 @@ namespace MonoTouch.Design.Server.Tests
 		public void ConvertsColoursAsHexOrSystemNames ()
 		{
 			Assert.Equal ("#ffff0000", C.ToString (UIColor.FromRGBA (1, 0, 0, 1)));
-			Assert.Equal ("#00ff00", C.ToString (UIColor.FromRGBA (0, 1, 0, 0)));
+			// A transparent colour keeps its alpha digits, so it is read back transparent.
+			Assert.Equal ("#0000ff00", C.ToString (C.FromString<UIColor> (C.ToString (UIColor.FromRGBA (0, 1, 0, 0)))));
 			Assert.Equal ("#ff000000", C.ToString<UIColor> (null));
 			Assert.Equal ("#ff0000ff", C.ToString (C.FromString<UIColor> ("0000ff")));
 			Assert.Equal ("#80ff0000", C.ToString (C.FromString<UIColor> ("#80ff0000")));

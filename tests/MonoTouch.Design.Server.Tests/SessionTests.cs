@@ -29,6 +29,11 @@ namespace MonoTouch.Design.Server.Tests
 				var response = server.Send (new CommandRequest { Verb = RequestVerb.GET, Path = "/1/nothing" });
 				Assert.Equal (404, response.Status);
 				Assert.Equal ("Couldn't GET /1/nothing", response.Exception.Message);
+
+				// A request that carries a type no command takes is refused before it is handled.
+				var foreign = server.Send (new CommandRequest<Version> { Verb = RequestVerb.GET, Path = "/1/session", Payload = new Version (1, 0) });
+				Assert.Equal (400, foreign.Status);
+				Assert.Contains ("A request cannot carry MonoTouch.Design.Server.Commands.CommandRequest`1[System.Version]", foreign.Exception.Message);
 			}
 		}
 
