@@ -321,7 +321,7 @@ namespace MonoTouch.Design
 			// fourth pass, apply constraints
 			// NOTE: we match constraints for xibs as well as storyboard scenes
 			// This is to support larger devices which might scale up the xib.
-			var diff = DateTime.Now - startTime;
+			var renderDuration = DateTime.Now - startTime;
 			// Constraint matching runs only once for the root document. It is skipped when the
 			// storyboard has autolayout disabled. Xibs, which have no storyboard, are always
 			// matched.
@@ -335,7 +335,7 @@ namespace MonoTouch.Design
 			}
 
 			stopWatch.Stop();
-			LoggingService.LogInfo("Rendering took: {0}ms", diff.TotalMilliseconds);
+			LoggingService.LogInfo("Rendering took: {0}ms", renderDuration.TotalMilliseconds);
 			LoggingService.LogInfo("Server parse took {0}ms", stopWatch.ElapsedMilliseconds);
 
 			return rv;
@@ -400,26 +400,26 @@ namespace MonoTouch.Design
 				return;
 			}
 
-			var scene1 = context.ModelObject as Scene;
-			if (scene1 != null) {
+			var rootScene = context.ModelObject as Scene;
+			if (rootScene != null) {
 				using (new NSAutoreleasePool()) {
-					RenderTheScene(scene1, context);
+					RenderTheScene(rootScene, context);
 				}
 				return;
 			}
 
-			var viewController2 = context.ModelObject as ProxiedViewController;
-			if (viewController2 != null) {
+			var rootViewController = context.ModelObject as ProxiedViewController;
+			if (rootViewController != null) {
 				using (new NSAutoreleasePool()) {
-					RenderTheViewController(viewController2, context);
+					RenderTheViewController(rootViewController, context);
 				}
 				return;
 			}
 
-			var view2 = context.ModelObject as ProxiedView;
-			if (view2 != null) {
+			var rootView = context.ModelObject as ProxiedView;
+			if (rootView != null) {
 				using (new NSAutoreleasePool()) {
-					RenderTheView(view2, context);
+					RenderTheView(rootView, context);
 				}
 				return;
 			}
@@ -459,10 +459,10 @@ namespace MonoTouch.Design
 			var uiView = view.ProxiedObject as UIView;
 
 			// Get the view frame before we do crazy stuff to it.
-			var outerFrame = view.Frame.Location;
+			var originalLocation = view.Frame.Location;
 			if (uiView != null)
 			{
-				outerFrame = new PointF((float)uiView.Frame.Location.X, (float)uiView.Frame.Location.Y);
+				originalLocation = new PointF((float)uiView.Frame.Location.X, (float)uiView.Frame.Location.Y);
 			}
 
 			Renderer.Preflight(view);
@@ -474,7 +474,7 @@ namespace MonoTouch.Design
 			if (context.Storyboard != null && view.Parent is Xib && view.HasSimulatedMetrics)
 				metrics = context.Storyboard.CalculateMetrics(view);
 
-			Renderer.ApplyMetrics(metrics, (UIWindow) context.Window, view, view.ProxiedObject);
+			Renderer.ApplyMetrics(metrics, window, view, view.ProxiedObject);
 
 			if (uiView != null)
 			{
@@ -523,12 +523,12 @@ namespace MonoTouch.Design
 			RefreshSizeProperties(view);
 
 			// Restore the view's frame to the original location.
-			view.SetFrame(new RectangleF(outerFrame, view.Frame.Size), false);
+			view.SetFrame(new RectangleF(originalLocation, view.Frame.Size), false);
 
 			// The origin is also restored on the constrained frame, but only when some constraint
 			// affects the view.
 			if (Constraint.HasConstraintsAffecting(view))
-				view.ConstrainedFrame = new RectangleF(outerFrame, view.ConstrainedFrame.Size);
+				view.ConstrainedFrame = new RectangleF(originalLocation, view.ConstrainedFrame.Size);
 		}
 
 		/// <summary>
@@ -552,7 +552,7 @@ namespace MonoTouch.Design
 
 			try
 			{
-				foreach (var con in model.Outlets)
+				foreach (var outlet in model.Outlets)
 				{
 					var typeProperties = type 
 						.GetProperties (
@@ -563,19 +563,19 @@ namespace MonoTouch.Design
 					foreach (var property in typeProperties)
 					{
 						var attribute = property.GetCustomAttribute<ExportAttribute>(true);
-						if (!(attribute != null && con.Property == (attribute.Selector ?? property.Name)))
+						if (!(attribute != null && outlet.Property == (attribute.Selector ?? property.Name)))
 							continue;
-						object subview;
-						if (!context.Cache.TryGetValue(con.Destination, out subview))
+						object destination;
+						if (!context.Cache.TryGetValue(outlet.Destination, out destination))
 							continue;
 						
-						var placeHolder = subview as IPlaceholder;
+						var placeHolder = destination as IPlaceholder;
 						// A placeholder destination is unwrapped so the outlet receives the real
 						// object it wraps.
 						if (placeHolder != null)
-							subview = placeHolder.ActualObject;
+							destination = placeHolder.ActualObject;
 						
-						property.SetValue(obj, subview);
+						property.SetValue(obj, destination);
 						break;
 					}
 				}
@@ -706,15 +706,15 @@ namespace MonoTouch.Design
 					parentView.AddConstraints(parentConstraints);
 					grandParentView.AddConstraints(grandParentChildConstraints);
 
-					var types = parentView.GetLayoutVariablesWithAmbiguousValue().ToArray();
+					var ambiguousTypes = parentView.GetLayoutVariablesWithAmbiguousValue().ToArray();
 
 					parentView.RemoveConstraints(parentConstraints);
 					grandParentView.RemoveConstraints(grandParentChildConstraints);
 
-					if (constraints.Length == 0 || types.Any(t => t == ConstraintTypeFlags.Width))
+					if (constraints.Length == 0 || ambiguousTypes.Any(t => t == ConstraintTypeFlags.Width))
 						width = null;
 
-					if (constraints.Length == 0 || types.Any(t => t == ConstraintTypeFlags.Height))
+					if (constraints.Length == 0 || ambiguousTypes.Any(t => t == ConstraintTypeFlags.Height))
 						height = null;
 				}
 
@@ -723,8 +723,8 @@ namespace MonoTouch.Design
 				// position is left to the stack view.
 				if (model.Parent is ProxiedStackView) {
 					model.TemporaryConstraints = (from t in new [] {
-							view.IntrinsicContentSize.Width == -1 ? width : null,
-							view.IntrinsicContentSize.Height == -1 ? height : null }
+							view.IntrinsicContentSize.Width == UIView.NoIntrinsicMetric ? width : null,
+							view.IntrinsicContentSize.Height == UIView.NoIntrinsicMetric ? height : null }
 												  where t != null
 												  select t).ToArray();
 				} else {
@@ -748,9 +748,9 @@ namespace MonoTouch.Design
 				}
 			}
 			// Recurses even when this view was not pinned, so nested views still get frames.
-			foreach (var cm in model.Subviews)
+			foreach (var subview in model.Subviews)
 			{
-				CreateConstraintsForFrame(cm);
+				CreateConstraintsForFrame(subview);
 			}
 		}
 
@@ -761,7 +761,7 @@ namespace MonoTouch.Design
 		/// </summary>
 		static bool IsConstrained(UIView view, NSLayoutConstraint[] newConstraints, System.Collections.Generic.IEnumerable<NSLayoutConstraint> parentConstraints)
 		{
-			return Enumerable.Concat<NSLayoutConstraint>((IEnumerable<NSLayoutConstraint>) newConstraints, parentConstraints ?? Enumerable.Empty<NSLayoutConstraint>()).Any<NSLayoutConstraint> ((Func<NSLayoutConstraint, bool>) (c => c.FirstItem == (INativeObject) view || c.SecondItem == (INativeObject) view));
+			return Enumerable.Concat<NSLayoutConstraint>(newConstraints, parentConstraints ?? Enumerable.Empty<NSLayoutConstraint>()).Any<NSLayoutConstraint> (c => c.FirstItem == view || c.SecondItem == view);
 		}
 
 		/// <summary>
@@ -821,15 +821,15 @@ namespace MonoTouch.Design
 			context.Cache.TryGetValue(constraint.FirstItem, out destination1);
 			object destination2;
 			context.Cache.TryGetValue(constraint.SecondItem, out destination2);
-			NSLayoutConstraint  atIntentifier = NSLayoutConstraint.Create ((INativeObject) destination1, 
+			NSLayoutConstraint  nativeConstraint = NSLayoutConstraint.Create ((INativeObject) destination1, 
 				UIKitParser.DesignerLayoutAttributeToUIKitLayoutAttribute (constraint.FirstAttribute), 
-				(NSLayoutRelation) (long) constraint.Relation, 
+				(NSLayoutRelation) constraint.Relation, 
 				(INativeObject) destination2, 
 				UIKitParser.DesignerLayoutAttributeToUIKitLayoutAttribute (constraint.SecondAttribute), 
 				(nfloat) constraint.Multiplier, 
 				(nfloat) constraint.Constant);
-			constraint.ProxiedObject = atIntentifier;
-			return atIntentifier;
+			constraint.ProxiedObject = nativeConstraint;
+			return nativeConstraint;
 		}
 
 		/// <summary>
@@ -844,7 +844,7 @@ namespace MonoTouch.Design
 			if (rv != null)
 				return rv;
 
-			var type = (Type) null;
+			Type type;
 			if (!context.LocalName.XmlTypeToClrType(out type, context.IsWatchKitStoryboard) || type == null)
 			{
 				return null;
@@ -1063,15 +1063,15 @@ namespace MonoTouch.Design
 					}
 					// A run that reaches the end of the bar ends at the bar width minus 4.
 					// Otherwise it ends at the next item's left edge.
-					var otherBarButtonItemWidth = ((k == subviews.Length ? bar.Frame.Width - 4 : subviews[k].Frame.Left) - widthTaken);
+					var availableWidth = ((k == subviews.Length ? bar.Frame.Width - 4 : subviews[k].Frame.Left) - widthTaken);
 
 					// Each flexible space gives up 8 points of margin. For example, a 200-point
 					// gap with two flexible spaces leaves 184, so each is 92 wide. The Max keeps
 					// the width from going negative.
-					otherBarButtonItemWidth = (nfloat) Math.Max (0, otherBarButtonItemWidth - (flexibleCount * 8));
+					availableWidth = (nfloat) Math.Max (0, availableWidth - (flexibleCount * 8));
 					for (int j = i; j < k; j++) {
 						if (subviews[j] is FlexibleSpaceView)
-							subviews[j].Frame = new RectangleF (0, 0, (int)(otherBarButtonItemWidth / flexibleCount), 0);
+							subviews[j].Frame = new RectangleF (0, 0, (int)(availableWidth / flexibleCount), 0);
 					}
 
 					i = k;
@@ -1131,7 +1131,7 @@ namespace MonoTouch.Design
 			// ApplyMetrics call.
 			if (model.IsWatchKitStoryboard) {
 				controller.View.LayoutIfNeeded ();
-				Renderer.ApplyMetrics (metrics, (UIWindow)context.Window, model, controller);
+				Renderer.ApplyMetrics (metrics, window, model, controller);
 			}
 
 			Renderer.Preflight(model);
@@ -1187,14 +1187,14 @@ namespace MonoTouch.Design
 					// child.
 					var segues = model.Segues.Where (s => s.RichKind == "tab");
 					foreach (var segue in segues) {
-						var vcs = context.Storyboard.FindById (segue.Destination) as ProxiedViewController;
-						if (vcs != null && vcs.ProxiedObject is UIViewController) {
-							var childController = (UIViewController)vcs.ProxiedObject;
+						var destinationModel = context.Storyboard.FindById (segue.Destination) as ProxiedViewController;
+						if (destinationModel != null && destinationModel.ProxiedObject is UIViewController) {
+							var childController = (UIViewController)destinationModel.ProxiedObject;
 							var parent = model.ProxiedObject as UIViewController;
 							if (window.RootViewController == childController && parent != null) {
 								window.RootViewController = parent;
 							}
-							controller.AddChildViewController((UIViewController)childController);
+							controller.AddChildViewController(childController);
 						}
 					}
 				}
@@ -1202,7 +1202,7 @@ namespace MonoTouch.Design
 				
 			// don't apply metrics to watch storyboards since we apply them earlier
 			if (!model.IsWatchKitStoryboard)
-				Renderer.ApplyMetrics(metrics, (UIWindow)context.Window, model, controller);
+				Renderer.ApplyMetrics(metrics, window, model, controller);
 
 			RefreshFrames(model, context, metrics, false);
 
@@ -1287,19 +1287,19 @@ namespace MonoTouch.Design
 				FixFrameRelativeToScene(model.TabBarItem, controller.TabBarController.TabBar, context, startConstraintUpdatePhase);
 			
 			if (model.NavigationItem != null && controller.NavigationController != null)
-				RefreshFrames((ProxiedView)model.NavigationItem, context, startConstraintUpdatePhase);
+				RefreshFrames(model.NavigationItem, context, startConstraintUpdatePhase);
 
 			// Toolbar items come from the enclosing navigation controller, or from this controller
 			// when it is one itself.
-			var uin = controller.NavigationController ?? controller as UINavigationController;
-			if (uin != null && model.ToolbarItems != null && model.ToolbarItems.Count > 0)
+			var navigationController = controller.NavigationController ?? controller as UINavigationController;
+			if (navigationController != null && model.ToolbarItems != null && model.ToolbarItems.Count > 0)
 			{
 				// Refresh the layout to avoid calculating from an outdated frame.
-				uin.View.LayoutIfNeeded();
+				navigationController.View.LayoutIfNeeded();
 			
-				RefreshFramesForBarSubviews(uin.Toolbar, model.ToolbarItems.ToArray(), startConstraintUpdatePhase);
+				RefreshFramesForBarSubviews(navigationController.Toolbar, model.ToolbarItems.ToArray(), startConstraintUpdatePhase);
 				foreach (var toolbarItem in model.ToolbarItems)
-					FixFrameRelativeToScene(toolbarItem, uin.Toolbar, context, startConstraintUpdatePhase);
+					FixFrameRelativeToScene(toolbarItem, navigationController.Toolbar, context, startConstraintUpdatePhase);
 			}
 		}
 
@@ -1394,24 +1394,24 @@ namespace MonoTouch.Design
 				for (int i = 0; i < view.Subviews.Length; i++) {
 					// Each segment model is mapped to the ancestor of its info view that sits
 					// directly under the control, and that view's frame is used.
-					var div = GetParentUntil(segmentedControl.GetInfoViewForSegment (i), v => v.Superview == segmentedControl);
-					if (div != null) {
-						view.Subviews [i].ProxiedObject = div;
-						view.Subviews [i].SetFrame (div.Frame.ToRectangleF(), startConstraintUpdatePhase);
+					var segmentView = GetParentUntil(segmentedControl.GetInfoViewForSegment (i), v => v.Superview == segmentedControl);
+					if (segmentView != null) {
+						view.Subviews [i].ProxiedObject = segmentView;
+						view.Subviews [i].SetFrame (segmentView.Frame.ToRectangleF(), startConstraintUpdatePhase);
 					}
 				}
 			} else {
 				// update ContentSize and offset subviews by ContentInset, if any
-				var contentOffset2 = 0f;
+				var subviewContentOffset = 0f;
 				var scrollView = uiView as UIScrollView;
 				if (scrollView != null) {
-					contentOffset2 = GetScrollViewContentOffset(scrollView);
+					subviewContentOffset = GetScrollViewContentOffset(scrollView);
 					var contentSize = scrollView.ContentSize;
 					((VisualObject)view).ContentSize = new SizeF((float) Math.Max(view.Frame.Width, contentSize.Width), (float) Math.Max(view.Frame.Height, contentSize.Height));
 				}
-				foreach (var subview in view.Subviews.Cast<ProxiedView>())
+				foreach (var subview in view.Subviews)
 				{
-					RefreshFrames (subview, context, startConstraintUpdatePhase, contentOffset2);
+					RefreshFrames (subview, context, startConstraintUpdatePhase, subviewContentOffset);
 					// Navigation items fill their bar from the origin. Children of bar items are
 					// moved to the origin with their size kept.
 					if (subview is ProxiedNavigationItem && view is ProxiedNavigationBar)
@@ -1443,7 +1443,7 @@ namespace MonoTouch.Design
 							cell.SetFrame(temp, startConstraintUpdatePhase);
 							rowIndex++;
 						}
-						sectionRect.Y += contentOffset2;
+						sectionRect.Y += subviewContentOffset;
 						section.SetFrame(sectionRect, startConstraintUpdatePhase);
 						index++;
 					}
@@ -1624,14 +1624,14 @@ namespace MonoTouch.Design
 				// When several properties export the same selector, the last one seen wins.
 				var dict = new Dictionary<string, PropertyInfo> ();
 				foreach (var p in result.GetType ().GetProperties (BindingFlags.Instance | BindingFlags.Public)) {
-					var xs = p.GetCustomAttributes (typeof(Foundation.ExportAttribute), true);
-					foreach (Foundation.ExportAttribute x in xs) {
-						dict [x.Selector ?? p.Name] = p;
+					var exports = p.GetCustomAttributes (typeof(Foundation.ExportAttribute), true);
+					foreach (Foundation.ExportAttribute export in exports) {
+						dict [export.Selector ?? p.Name] = p;
 					}
 				}
 
 				foreach (var userDefinedAttr in attrs.Elements ("userDefinedRuntimeAttribute")) {
-					var prop = (PropertyInfo)null;
+					PropertyInfo prop = null;
 					var keyPath = userDefinedAttr.AttributeOrDefault ("keyPath");
 					var view = result as UIView;
 
@@ -1976,7 +1976,7 @@ namespace MonoTouch.Design
 			if (context.ElementKey == "contentView") {
 				var contentContext = context.CreateSubcontext();
 				ParseCore(contentContext, cell.ContentView);
-				((ProxiedView)model).SetSubviews(new [] { (ProxiedView)contentContext.ModelObject });
+				model.SetSubviews(new [] { (ProxiedView)contentContext.ModelObject });
 				return true;
 			}
 			
@@ -2026,23 +2026,23 @@ namespace MonoTouch.Design
 					var cellContext = new ParseContext(context, cell);
 					var rv = InstantiateNativeObject (cellContext, out error);
 
-					var nsname = cell.AttributeOrDefault("reuseIdentifier");
+					var reuseIdentifier = cell.AttributeOrDefault("reuseIdentifier");
 					// Cells without a reuse identifier are registered under a fixed default name.
 					// Header and footer views below do the same.
-					collectionView.RegisterClassForCell (rv.GetType (), (NSString)(string.IsNullOrWhiteSpace(nsname) ? "__defaultCell" : nsname));
+					collectionView.RegisterClassForCell (rv.GetType (), (NSString)(string.IsNullOrWhiteSpace(reuseIdentifier) ? "__defaultCell" : reuseIdentifier));
 				}
 			} else if (context.ElementKey == "backgroundView") {
 				collectionView.BackgroundView = ((UIView)model.BackgroundView.ProxiedObject);
 			} else if (context.ElementKey == "sectionHeaderView") {
 				var rv = InstantiateNativeObject (context, out error);
 
-				var nsname = context.AsXElement.AttributeOrDefault("reuseIdentifier");
-				collectionView.RegisterClassForSupplementaryView (rv.GetType (), UICollectionElementKindSection.Header, (NSString)(string.IsNullOrWhiteSpace(nsname) ? "__defaultHeader" : nsname));
+				var reuseIdentifier = context.AsXElement.AttributeOrDefault("reuseIdentifier");
+				collectionView.RegisterClassForSupplementaryView (rv.GetType (), UICollectionElementKindSection.Header, (NSString)(string.IsNullOrWhiteSpace(reuseIdentifier) ? "__defaultHeader" : reuseIdentifier));
 			} else if (context.ElementKey == "sectionFooterView") {
 				var rv = InstantiateNativeObject (context, out error);
 
-				var nsname = context.AsXElement.AttributeOrDefault("reuseIdentifier");
-				collectionView.RegisterClassForSupplementaryView (rv.GetType (), UICollectionElementKindSection.Footer, (NSString)(string.IsNullOrWhiteSpace(nsname) ? "__defaultFooter" : nsname));
+				var reuseIdentifier = context.AsXElement.AttributeOrDefault("reuseIdentifier");
+				collectionView.RegisterClassForSupplementaryView (rv.GetType (), UICollectionElementKindSection.Footer, (NSString)(string.IsNullOrWhiteSpace(reuseIdentifier) ? "__defaultFooter" : reuseIdentifier));
 			} else
 				return tmp;
 			return true;
@@ -2307,7 +2307,7 @@ namespace MonoTouch.Design
 			var barButtonItem = (UIBarButtonItem)model.ProxiedObject;
 			if (context.ElementKey == "customView")
 			{
-				barButtonItem.CustomView = ((UIView)((ProxiedView)model.Subviews[0]).ProxiedObject);
+				barButtonItem.CustomView = ((UIView)model.Subviews[0].ProxiedObject);
 			}
 			else if (context.AttributeName == "width")
 				barButtonItem.Width = (nfloat) model.Frame.Width;
