@@ -95,7 +95,7 @@ namespace MonoTouch.Design
 			var layoutElem = viewElem == null ? null : viewElem.ElementByKey ("collectionViewLayout");
 			// A controller with no layout element falls back to a flow layout, since a collection
 			// view cannot be built without one.
-			var layout = layoutElem == null ? (UICollectionViewLayout)new UICollectionViewFlowLayout () : (UICollectionViewLayout)context.Parser.ParseCore (new ParseContext (context, layoutElem, null, null));
+			var layout = layoutElem == null ? new UICollectionViewFlowLayout () : (UICollectionViewLayout)context.Parser.ParseCore (new ParseContext (context, layoutElem, null, null));
 			return new UICollectionViewController (layout);
 		}
 
@@ -104,7 +104,7 @@ namespace MonoTouch.Design
 			var frameElem = context.AsXElement.ElementByKey ("frame");
 			var layoutElem = context.AsXElement.ElementByKey ("collectionViewLayout");
 			var frame = frameElem == null ? RectangleF.Empty : (RectangleF)context.Parser.ParseCore (new ParseContext (context, frameElem, null, null));
-			var layout = layoutElem == null ? (UICollectionViewLayout)new UICollectionViewFlowLayout () : (UICollectionViewLayout)context.Parser.ParseCore (new ParseContext (context, layoutElem, null, null));
+			var layout = layoutElem == null ? new UICollectionViewFlowLayout () : (UICollectionViewLayout)context.Parser.ParseCore (new ParseContext (context, layoutElem, null, null));
 			var result = new UICollectionView ((CGRect)frame, layout) {
 				DataSource = new DesignCollectionViewSource (context),
 			};
@@ -137,12 +137,12 @@ namespace MonoTouch.Design
 			if (systemItemAttribute == null)
 				return new UIBarButtonItem ();
 			UIView customView = null;
-			var result = systemItemAttribute.Value.XmlToEnum<UIBarButtonSystemItem> ();
-			if (result == UIBarButtonSystemItem.FlexibleSpace)
+			var systemItem = systemItemAttribute.Value.XmlToEnum<UIBarButtonSystemItem> ();
+			if (systemItem == UIBarButtonSystemItem.FlexibleSpace)
 				customView = new FlexibleSpaceView ();
-			if (result == UIBarButtonSystemItem.FixedSpace)
+			if (systemItem == UIBarButtonSystemItem.FixedSpace)
 				customView = new FixedSpaceView ();
-			return new UIBarButtonItem (result) { CustomView = customView };
+			return new UIBarButtonItem (systemItem) { CustomView = customView };
 		}
 
 		public static UITableViewCell CreateTableViewCell (ParseContext context)
@@ -337,8 +337,7 @@ namespace MonoTouch.Design
 
 		public static NSData CreateMutableData (ParseContext context)
 		{
-			var element = context.AsXElement;
-			return CreateMutableData (element);
+			return CreateMutableData (context.AsXElement);
 		}
 
 		private static NSData CreateMutableData (XElement element)
@@ -355,28 +354,24 @@ namespace MonoTouch.Design
 			// Invariant culture so a decimal point parses the same under any system locale; a
 			// missing attribute throws.
 			var time = double.Parse (attribute.Value, CultureInfo.InvariantCulture.NumberFormat);
-			var result = NSDate.FromTimeIntervalSinceReferenceDate (time);
-			return result;
+			return NSDate.FromTimeIntervalSinceReferenceDate (time);
 		}
 
 		public static NSLocale CreateLocale (ParseContext context)
 		{
 			var element = context.AsXElement;
 			var attribute = element.Attribute ("localeIdentifier");
-			var result = new NSLocale (attribute.Value);
-			return result;
+			return new NSLocale (attribute.Value);
 		}
 
 		public static NSTimeZone CreateTimeZone (ParseContext context)
 		{
 			var element = context.AsXElement;
 			// The first child holds the time zone data; a time zone with no children throws here.
-			var defaultTimeZone = element.Elements ().First ();
+			var dataElement = element.Elements ().First ();
 			var nameAttribute = element.Attribute ("name");
 
-			var result = new NSTimeZone (nameAttribute.Value, CreateMutableData (defaultTimeZone));
-
-			return result;
+			return new NSTimeZone (nameAttribute.Value, CreateMutableData (dataElement));
 		}
 
 		private static List<PageViewControllerDelegate> Delegates = new List<PageViewControllerDelegate> ();
@@ -386,9 +381,9 @@ namespace MonoTouch.Design
 			UIViewController viewController;
 			if (context.ParentModel is Scene) {
 				var scene = (Scene)context.ParentModel;
-				viewController = (UIViewController)((ProxiedUiKitObject)scene.ViewController).ProxiedObject;
+				viewController = (UIViewController)scene.ViewController.ProxiedObject;
 			} else if (context.ParentModel is LayoutGuides && context.ParentModel.Parent is ProxiedViewController) {
-				viewController = (UIViewController)((ProxiedUiKitObject)((ProxiedViewController)context.ParentModel.Parent)).ProxiedObject;
+				viewController = (UIViewController)((ProxiedViewController)context.ParentModel.Parent).ProxiedObject;
 			} else {
 				// A layout guide is only resolved under a scene or under the layout guides of a
 				// view controller.

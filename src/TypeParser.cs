@@ -28,27 +28,27 @@ namespace MonoTouch.Design
 	
 		public static UIImage ParseImage (ParseContext ctx)
 		{
-			var value = ctx.AsXAttribute;
-			return ((SessionController)ctx.Controller).ImageResources.GetImage (value.Value);
+			var attr = ctx.AsXAttribute;
+			return ((SessionController)ctx.Controller).ImageResources.GetImage (attr.Value);
 		}
 	
 		public static UIDataDetectorType ParseDataDetector (ParseContext ctx)
 		{
-			var value = ctx.AsXElement;
-			var v = default (UIDataDetectorType);
-			if (ParseBool (value.Attribute ("phoneNumber"))) {
-				v |= UIDataDetectorType.PhoneNumber;
+			var elem = ctx.AsXElement;
+			var detectorTypes = default (UIDataDetectorType);
+			if (ParseBool (elem.Attribute ("phoneNumber"))) {
+				detectorTypes |= UIDataDetectorType.PhoneNumber;
 			}
-			if (ParseBool (value.Attribute ("link"))) {
-				v |= UIDataDetectorType.Link;
+			if (ParseBool (elem.Attribute ("link"))) {
+				detectorTypes |= UIDataDetectorType.Link;
 			}
-			if (ParseBool (value.Attribute ("address"))) {
-				v |= UIDataDetectorType.Address;
+			if (ParseBool (elem.Attribute ("address"))) {
+				detectorTypes |= UIDataDetectorType.Address;
 			}
-			if (ParseBool (value.Attribute ("calendarEvent"))) {
-				v |= UIDataDetectorType.CalendarEvent;
+			if (ParseBool (elem.Attribute ("calendarEvent"))) {
+				detectorTypes |= UIDataDetectorType.CalendarEvent;
 			}
-			return v;
+			return detectorTypes;
 		}
 		
 		public static string ParseString (ParseContext ctx)
@@ -71,8 +71,7 @@ namespace MonoTouch.Design
 		
 		public static UIColor ParseColor (ParseContext ctx)
 		{
-			var e = ctx.AsXElement;
-			return ParseColor (e);
+			return ParseColor (ctx.AsXElement);
 		}
 		
 		public static UIColor ParseColor (XElement elem)
@@ -144,8 +143,7 @@ namespace MonoTouch.Design
 		
 		public static UIFont ParseFont (ParseContext ctx)
 		{
-			var e = ctx.AsXElement;
-			return ParseFont (e);
+			return ParseFont (ctx.AsXElement);
 		}
 		
 		public static UIFontWeight ParseFontWeight(XElement elem)
@@ -346,10 +344,10 @@ namespace MonoTouch.Design
 				if (attrs.Shadow == null)
 					attrs.Shadow = new NSShadow ();
 
-				var cgoffset = ParseOffset (e.ElementByKey ("textShadowOffset"));
+				var offset = ParseOffset (e.ElementByKey ("textShadowOffset"));
 				// UIOffset is copied to CGSize, horizontal to width and vertical to height, e.g.
 				// (2, -1) gives a 2 by -1 shadow offset.
-				attrs.Shadow.ShadowOffset = new CGSize (cgoffset.Horizontal, cgoffset.Vertical);
+				attrs.Shadow.ShadowOffset = new CGSize (offset.Horizontal, offset.Vertical);
 			}
 
 			return attrs;

@@ -294,9 +294,9 @@ namespace MonoTouch.Design.Server
 			while (Char.IsLetterOrDigit (PeekChar (reader))) {
 				sb.Append (ReadChar (reader));
 			}
-			var longValue = Int64.Parse(sb.ToString (), NumberStyles.HexNumber);
+			var address = Int64.Parse(sb.ToString (), NumberStyles.HexNumber);
 
-			return Tuple.Create (longValue, descriptiveName);
+			return Tuple.Create (address, descriptiveName);
 		}
 
 		/// <summary>
@@ -351,11 +351,11 @@ namespace MonoTouch.Design.Server
 			if (log == null)
 				return false;
 
-			int ls = log.IndexOf (Environment.NewLine);
-			if (ls == -1)
+			int newLineIndex = log.IndexOf (Environment.NewLine);
+			if (newLineIndex == -1)
 				return false;
 
-			var firstLine = log.Substring (0, ls);
+			var firstLine = log.Substring (0, newLineIndex);
 			return firstLine.EndsWith ("Unable to simultaneously satisfy constraints.");
 		}
 	}
