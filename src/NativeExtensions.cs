@@ -357,9 +357,9 @@ namespace MonoTouch.Design
 			if (statusBarWindow != null) {
 				// Each name in the path must match one direct child in order; the first match at
 				// each level is followed and the search never backtracks.
-				var timeView = statusBarWindow.FindSubview (hierarchy);
-				if (timeView != null)
-					timeView.Hidden = true;
+				var view = statusBarWindow.FindSubview (hierarchy);
+				if (view != null)
+					view.Hidden = true;
 			}
 		}
 
@@ -858,7 +858,7 @@ namespace MonoTouch.Design
 			// The lambda captures the local "original", which is assigned only after
 			// method_setImplementation returns, so the replacement sees the previous
 			// implementation on every call after installation.
-			IMP0 imp = (id, sel2) => replacement (original, id, sel2);
+			IMP0 imp = (id, sel) => replacement (original, id, sel);
 			// The GCHandle is never freed: the native runtime keeps calling this delegate through
 			// the method table, and collecting it would leave a dangling function pointer.
 			GCHandle.Alloc (imp, GCHandleType.Normal); // IMP never dies.
@@ -871,7 +871,7 @@ namespace MonoTouch.Design
         {
             IMP0CGSize original = null;
 
-            IMP0CGSize imp = (id, sel2) => replacement (original, id, sel2);
+            IMP0CGSize imp = (id, sel) => replacement (original, id, sel);
             GCHandle.Alloc (imp, GCHandleType.Normal); // IMP never dies.
             original = method_setImplementation (methodHandle, imp);
         }
@@ -880,7 +880,7 @@ namespace MonoTouch.Design
 		{
 			IMP1 original = null;
 
-			IMP1 imp = (id, sel2, arg1) => replacement (original, id, sel2, arg1);
+			IMP1 imp = (id, sel, arg1) => replacement (original, id, sel, arg1);
 			GCHandle.Alloc (imp, GCHandleType.Normal); // IMP never dies.
 			original = method_setImplementation (methodHandle, imp);
 		}
@@ -889,7 +889,7 @@ namespace MonoTouch.Design
 		{
 			IMP3 original = null;
 
-			IMP3 imp = (id, sel2, arg1, arg2, arg3) => replacement (original, id, sel2, arg1, arg2, arg3);
+			IMP3 imp = (id, sel, arg1, arg2, arg3) => replacement (original, id, sel, arg1, arg2, arg3);
 			GCHandle.Alloc (imp, GCHandleType.Normal); // IMP never dies.
 			original = method_setImplementation (methodHandle, imp);
 		}

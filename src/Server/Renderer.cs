@@ -44,8 +44,8 @@ namespace MonoTouch.Design.Server
 			// WatchKit controllers also need their backing UIViewController's view preflighted,
 			// followed by each of their interface children.
 			if (vc is ProxiedWKInterfaceController) {
-				var nsvc = (UIViewController)((ProxiedUiKitObject)vc).ProxiedObject;
-				Preflight ((ProxiedUiKitObject)vc, nsvc.View, false);
+				var backingController = (UIViewController)vc.ProxiedObject;
+				Preflight (vc, backingController.View, false);
 
 				foreach (var subview in ((ProxiedWKInterfaceController)vc).Subviews) {
 					Preflight (subview);
@@ -84,13 +84,13 @@ namespace MonoTouch.Design.Server
 			// size of their pictures instead of their control bounds.
 			// That's bad for rendering image placeholders...
 			if (view is UIImageView && !(view is DesignerImageView)) {
-				var image = (UIImageView)view;
+				var imageView = (UIImageView)view;
 				var drewPlaceholder = false;
 				// For WatchKit storyboards only interface image elements get the generic
 				// placeholder; other WatchKit items get a labelled one below.
 				if (!visual.IsWatchKitStoryboard || visual is ProxiedWKInterfaceImage) {
-					if (image.Image == null) {
-						image.Image = ImageResourceManager.DrawPlaceholder (image.Frame.Size);
+					if (imageView.Image == null) {
+						imageView.Image = ImageResourceManager.DrawPlaceholder (imageView.Frame.Size);
 						drewPlaceholder = true;
 					}
 				}
@@ -101,22 +101,22 @@ namespace MonoTouch.Design.Server
 					var parentRow = visual.Parent as ProxiedWKInterfaceTableRow;
 
 					if (parentRow != null && !parentRow.Group.Subviews.Any ()) {
-						image.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (image.Frame.Size, "Table Row");
+						imageView.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (imageView.Frame.Size, "Table Row");
 					} else {
 						var group = visual as ProxiedWKInterfaceGroup;
 
 						if (group != null && !group.Subviews.Any ())
-							image.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (image.Frame.Size, "Group");
+							imageView.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (imageView.Frame.Size, "Group");
 
 						var picker = visual as ProxiedWKInterfacePicker;
 
 						if (picker != null)
-							image.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (image.Frame.Size, "Picker");
+							imageView.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (imageView.Frame.Size, "Picker");
 
                         var activityRing = visual as ProxiedWKInterfaceActivityRing;
 
                         if (activityRing != null)
-                            image.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder(image.Frame.Size, "Activity Ring");
+                            imageView.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder(imageView.Frame.Size, "Activity Ring");
                     }
 				}
 			}
@@ -131,13 +131,13 @@ namespace MonoTouch.Design.Server
 				// the laid-out frame.
 				view.LayoutSubviews ();
 
-				var size = view.Frame;
-				if (size.Width <= 0 || size.Height <= 0)
+				var frame = view.Frame;
+				if (frame.Width <= 0 || frame.Height <= 0)
 					return;
 
 				// Scale 1 is enough here since this drawing is only done to surface exceptions,
 				// not to produce the image.
-				UIGraphics.BeginImageContextWithOptions (size.Size, false, 1);
+				UIGraphics.BeginImageContextWithOptions (frame.Size, false, 1);
 
 				try {
 					// Force the view to render itself, placeholder or actual control
@@ -439,17 +439,15 @@ namespace MonoTouch.Design.Server
 
 			if (isWatch) {
 				UIScrollView scroll = null;
-				var visc = viewController as UIViewController;
-
-				if (visc != null)
-					scroll = visc.View as UIScrollView;
+				if (viewController != null)
+					scroll = viewController.View as UIScrollView;
 
 				// scope the scroll view to the content height
 				if (scroll != null) {
 					// Watch scenes grow to fit the content plus its top inset, never shrinking
 					// below the computed height.
 					var min = (float)(scroll.ContentSize.Height + scroll.ContentInset.Top);
-					ret.Height = (float)Math.Max (ret.Height, min);
+					ret.Height = Math.Max (ret.Height, min);
 				}
 			}
 

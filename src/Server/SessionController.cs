@@ -86,7 +86,7 @@ namespace MonoTouch.Design.Server
 		extern static IntPtr CGFontRetain (IntPtr font);
 	
 		[System.Runtime.InteropServices.DllImport ("/System/Library/Frameworks/CoreGraphics.framework/CoreGraphics")]
-		extern static IntPtr CGDataProviderRetain (IntPtr font);
+		extern static IntPtr CGDataProviderRetain (IntPtr provider);
 	
 		/// <summary>
 		/// Order matters: the roots must be set before the Xcode version is read, and the catalog
@@ -167,10 +167,10 @@ namespace MonoTouch.Design.Server
 			var nameMap = resources.ToLookup (a => new AssemblyName (a.Name), Comparers.AssemblyName);
 			
 			ResolveEventHandler handler = (s, e) => {
-				foreach (var assm in nameMap [new AssemblyName (e.Name)]) {
+				foreach (var resource in nameMap [new AssemblyName (e.Name)]) {
 					LoggingService.LogInfo ("  - Found a candidate to satisfy dependency `{0}'", e.Name);
 					try {
-						return Assembly.Load (assm.Content, assm.Symbols);
+						return Assembly.Load (resource.Content, resource.Symbols);
 					} catch (Exception ex) {
 						LoggingService.LogInfo ("  - That candidate failed to load: {0}", ex);
 					}
@@ -182,10 +182,10 @@ namespace MonoTouch.Design.Server
 			// them resolve from the supplied bytes, and the finally block always detaches it.
 			AppDomain.CurrentDomain.AssemblyResolve += handler;
 			try {
-				foreach (var assm in resources) {
+				foreach (var resource in resources) {
 					try {
-						LoggingService.LogInfo ("Loading custom control assembly `{0}' ...", assm.Name);
-						var asm = Assembly.Load (assm.Content, assm.Symbols);
+						LoggingService.LogInfo ("Loading custom control assembly `{0}' ...", resource.Name);
+						var asm = Assembly.Load (resource.Content, resource.Symbols);
 						foreach (var cls in asm.GetTypes()) {
 							var info = CustomClassManager.Add (cls);
 							if (info != null)
@@ -194,7 +194,7 @@ namespace MonoTouch.Design.Server
 						ImageResources.RegisterAssembly (asm);
 						LoggingService.LogInfo ("Successfully loaded custom control assembly `{0}'", asm.FullName);
 					} catch (Exception ex) {
-						LoggingService.LogError ("Could not load custom control assembly `{0}': {1}", assm.Name, ex);
+						LoggingService.LogError ("Could not load custom control assembly `{0}': {1}", resource.Name, ex);
 					}
 				}
 			} finally {
