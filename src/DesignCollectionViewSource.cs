@@ -45,8 +45,8 @@ namespace MonoTouch.Design {
 
 			// Assumes the model's Subviews are in the same order as the XML cells, so
 			// indexPath.Item picks the matching model.
-			var cell = (ProxiedView) ((ProxiedCollectionView) context.ModelObject).Subviews [indexPath.Item];
-			((ModelObject) cell).SetError (exception);
+			var cell = ((ProxiedCollectionView) context.ModelObject).Subviews [indexPath.Item];
+			cell.SetError (exception);
 
 			AddWhiteBorder (nativeCell);
 
@@ -98,28 +98,28 @@ namespace MonoTouch.Design {
 				}
 			}
 
-			var nativeCell = (UICollectionReusableView) collectionView.DequeueReusableSupplementaryView (section, (NSString) reuseIdentifier, indexPath);
+			var nativeView = (UICollectionReusableView) collectionView.DequeueReusableSupplementaryView (section, (NSString) reuseIdentifier, indexPath);
 
 			// Placeholder views have no element, so they are neither parsed, marked with errors
 			// nor bordered.
 			if (element != null) {
-				Reparse (element, nativeCell, exception);
+				Reparse (element, nativeView, exception);
 
-				ProxiedCollectionReusableView cell = null;
+				ProxiedCollectionReusableView modelView = null;
 				switch (section) {
 					case UICollectionElementKindSection.Header:
-						cell = ((ProxiedCollectionView) context.ModelObject).HeaderView;
+						modelView = ((ProxiedCollectionView) context.ModelObject).HeaderView;
 						break;
 					case UICollectionElementKindSection.Footer:
-						cell = ((ProxiedCollectionView) context.ModelObject).FooterView;
+						modelView = ((ProxiedCollectionView) context.ModelObject).FooterView;
 						break;
 				}
-				((ModelObject) cell).SetError (exception);
+				modelView.SetError (exception);
 
-				AddWhiteBorder (nativeCell);
+				AddWhiteBorder (nativeView);
 			}
 
-			return nativeCell;
+			return nativeView;
 		}
 
 		/// <summary>
@@ -193,8 +193,7 @@ namespace MonoTouch.Design {
 		public static XElement CellElement (this ParseContext context, NSIndexPath indexPath)
 		{
 			var cells = context.CellsElement ();
-			var cell  = cells.Elements ().ElementAt ((int) indexPath.Item);
-			return cell;
+			return cells.Elements ().ElementAt ((int) indexPath.Item);
 		}
 	}
 }

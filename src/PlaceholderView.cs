@@ -99,10 +99,10 @@ namespace MonoTouch.Design
 			var textColor = useViewController ? SharedStyles.ViewControllerPlaceholderText.ToUIColor () : SharedStyles.ViewPlaceholderText.ToUIColor ();
 			SetLabel (TextLabel, UIFont.BoldSystemFontOfSize (fontSize), textColor);
 
-			var bounds = TextLabel.Frame;
-			bounds.X = 0;
-			bounds.Y = (int)((Frame.Height - bounds.Height) / 2);
-			bounds.Width = Frame.Width;
+			var labelFrame = TextLabel.Frame;
+			labelFrame.X = 0;
+			labelFrame.Y = (int)((Frame.Height - labelFrame.Height) / 2);
+			labelFrame.Width = Frame.Width;
 
 			// Centres the label on the key window's middle by subtracting the summed frame offsets
 			// of this view and its ancestors; this needs a key window.
@@ -110,7 +110,7 @@ namespace MonoTouch.Design
 				nfloat yOffset = CalculateYOffset (this);
 				nfloat rootCenterY = UIApplication.SharedApplication.KeyWindow.Frame.Height / 2;
 				var centerY = rootCenterY - yOffset;
-				bounds.Y = (int)(centerY - (bounds.Height / 2));
+				labelFrame.Y = (int)(centerY - (labelFrame.Height / 2));
 			} else {
 				nfloat verticalCenter = 0f;
 				// With no centring flag verticalCenter stays 0, so the label sits half above the
@@ -119,9 +119,9 @@ namespace MonoTouch.Design
 					verticalCenter = Frame.Height / 2;
 				else if (Style.HasFlag (PlaceholderStyle.CenterSuperview))
 					verticalCenter = Superview.Frame.Height / 2 - Frame.Y;
-				bounds.Y = (int)(verticalCenter - (bounds.Height / 2));
+				labelFrame.Y = (int)(verticalCenter - (labelFrame.Height / 2));
 			}
-			TextLabel.Frame = bounds;
+			TextLabel.Frame = labelFrame;
 
 			if (SubtextLabel != null) {
 				fontSize = 14f;

@@ -16,7 +16,7 @@ namespace MonoTouch.Design.Server
 		const string AslKeyTimeNsec = "TimeNanoSec";
 
 		// for GetLog
-		const string AskKeyHost = "Host";
+		const string AslKeyHost = "Host";
 		const string AslKeySender = "Sender";
 		const string AslKeyPid = "PID";
 		const string AslKeyMsg = "Message";

@@ -71,7 +71,7 @@ namespace MonoTouch.Design.Server
 		public static TOutput FromString<TOutput> (string val)
 		{
 			// Throws an invalid cast if the converter returns a value of another type.
-			return (TOutput)(object)GetConverter (typeof (TOutput)).ConvertFromInvariantString (val);
+			return (TOutput)GetConverter (typeof (TOutput)).ConvertFromInvariantString (val);
 		}
 
 		protected BaseUIKitTypeConverter ()

@@ -92,10 +92,10 @@ namespace MonoTouch.Design.Server
 			var constraintLogs = GetConstraintLogLines (startTime);
 
 			// Always combine all output into a single log since constraint error logs aren't linear
-			foreach (var gestaltLog in constraintLogs) {
-				var sanitizedLog = ExtractConstraintDefinitions (gestaltLog);
+			foreach (var logLines in constraintLogs) {
+				var constraintDefinitions = ExtractConstraintDefinitions (logLines);
 
-				foreach (var constraint in sanitizedLog) {
+				foreach (var constraint in constraintDefinitions) {
 					try {
 						conflicts.Add (ConstraintEngineOutputParser.ParseLine (new System.IO.StringReader (constraint)));
 					} catch (ConstraintEngineOutputParser.ParseException pe) {

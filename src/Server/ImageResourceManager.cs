@@ -27,11 +27,11 @@ namespace MonoTouch.Design.Server
 		static ImageResourceManager()
 		{
 			defaultPlaceholder = DrawPlaceholder((CGSize)new SizeF(150, 150));
-			var UIImage = new Class("UIImage");
-			UIImage.SwizzleClassMethod(Selector.GetHandle("fromBundle:"), SwizzledImageLoader);
-			UIImage.SwizzleClassMethod(Selector.GetHandle("imageNamed:"), SwizzledImageLoader);
-			UIImage.SwizzleClassMethod(Selector.GetHandle("imageWithContentsOfFile:"), SwizzledImageLoader);
-			UIImage.SwizzleInstanceMethod(Selector.GetHandle("initWithContentsOfFile:"), SwizzledImageLoader);
+			var imageClass = new Class("UIImage");
+			imageClass.SwizzleClassMethod(Selector.GetHandle("fromBundle:"), SwizzledImageLoader);
+			imageClass.SwizzleClassMethod(Selector.GetHandle("imageNamed:"), SwizzledImageLoader);
+			imageClass.SwizzleClassMethod(Selector.GetHandle("imageWithContentsOfFile:"), SwizzledImageLoader);
+			imageClass.SwizzleInstanceMethod(Selector.GetHandle("initWithContentsOfFile:"), SwizzledImageLoader);
 		}
 
 		Dictionary<string, UIImage> imageResources = new Dictionary<string, UIImage>();

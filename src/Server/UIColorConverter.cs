@@ -62,9 +62,9 @@ namespace MonoTouch.Design.Server
 				return DefaultColor;
 
 			// System colour names are tried before hex parsing.
-			var auikitColor = scolor.GetSystemColor ();
-			if (auikitColor != null)
-				return auikitColor;
+			var systemColor = scolor.GetSystemColor ();
+			if (systemColor != null)
+				return systemColor;
 
 			if (scolor.StartsWith ("#"))
 				scolor = scolor.Substring (1);

@@ -35,16 +35,16 @@ namespace MonoTouch.Design.Server
 				return UIFont.SystemFontOfSize (UIFonts.SystemFontSize);
 
 			string name = str;
-			int lastChar = str.LastIndexOf (' ');
+			int lastSpace = str.LastIndexOf (' ');
 			var suffix = "pt";
 			// Without a "pt" suffix or any space, the whole text is the font name at the system
 			// size.
-			if (!name.EndsWith (suffix) || lastChar == -1)
+			if (!name.EndsWith (suffix) || lastSpace == -1)
 				return UIFont.FromName (FormatFontName (name), UIFonts.SystemFontSize);
 
-			name = FormatFontName (str.Substring (0, lastChar));
+			name = FormatFontName (str.Substring (0, lastSpace));
 
-			var size = str.Substring (lastChar + 1);
+			var size = str.Substring (lastSpace + 1);
 
 			if (size.EndsWith (suffix))
 				size = size.Substring (0, size.Length - suffix.Length);

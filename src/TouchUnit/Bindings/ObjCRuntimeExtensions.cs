@@ -60,9 +60,9 @@ namespace TouchUnit.Bindings
                     case AvailabilityKind.Introduced:
                         if (attrib.Version != null)
                             retval &= targetPlatform.Version >= attrib.Version;
-                        // Architecture None and the value 255 skip the check. Otherwise the
+                        // Architecture None and All skip the check. Otherwise the
                         // attribute's flags must include the host architecture.
-                        if (attrib.Architecture != PlatformArchitecture.None && ((int) attrib.Architecture != (int) 255))
+                        if (attrib.Architecture != PlatformArchitecture.None && attrib.Architecture != PlatformArchitecture.All)
                             retval &= attrib.Architecture.HasFlag (targetPlatform.Architecture);
                         break;
                     case AvailabilityKind.Deprecated:
